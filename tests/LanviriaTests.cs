@@ -1,0 +1,46 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+public class LanviriaTests
+{
+    static readonly string[] Names = { "cAcc_Id", "iYear", "cUser_Id", "cSub_id", "cAuth", "cSource", "cTime", "code", "expand1", "expand2", "expand3" };
+
+    [Fact]
+    public void JsonReadsBackEveryFieldUnchanged()
+    {
+        string[] v = { "0\"01", "2024\\", "de\\mo", "GL", "a\u0001b\tc\nd", "T3", "2026-12-13 10:00", "c\"\\", "", "中文", "{x}" };
+        var o = JObject.Parse(new lanviria.Lanviria_Class().Json("T3msg", v[0], v[1], v[2], v[3], v[4], v[5], v[6], v[7], v[8], v[9], v[10]));
+        Assert.Equal("T3msg", (string)o["msgsource"]);
+        for (int i = 0; i < Names.Length; i++)
+            Assert.Equal(v[i], (string)o[Names[i]]);
+    }
+
+    [Fact]
+    public void StartPathKeepsQuotesAndTrailingBackslashesWhole()
+    {
+        // T3_rallatix starts ..\Rallatix\服宝智能机器人.exe beside this folder: a script there records its arguments.
+        string up = Directory.GetParent(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).FullName;
+        string dir = Path.Combine(up, "Rallatix"), outFile = Path.Combine(dir, "args.txt");
+        Directory.CreateDirectory(dir);
+        File.Delete(outFile);
+        string exe = Path.Combine(dir, "服宝智能机器人.exe");
+        File.WriteAllText(exe, "#!/bin/sh\nfor a in \"$@\"; do printf '%s\\n' \"$a\"; done > \"" + outFile + ".tmp\"; mv \"" + outFile + ".tmp\" \"" + outFile + "\"\n");
+        Process.Start("chmod", "+x \"" + exe + "\"").WaitForExit();
+
+        Assert.Equal(0, new lanviria.Lanviria_Class().T3_rallatix("0\"1", "2024\\", "de\"mo\\", "GL", "x\\\"y", "T3", "now"));
+        for (int i = 0; i < 100 && !File.Exists(outFile); i++) Thread.Sleep(100);
+        string[] lines = File.ReadAllLines(outFile, Encoding.UTF8);
+        Assert.Equal("-T3msg", lines[0]);
+        var o = JObject.Parse(lines[1]);
+        Assert.Equal("0\"1", (string)o["cAcc_Id"]);
+        Assert.Equal("2024\\", (string)o["iYear"]);
+        Assert.Equal("de\"mo\\", (string)o["cUser_Id"]);
+        Assert.Equal("x\\\"y", (string)o["cAuth"]);
+        Assert.Equal("", (string)o["expand3"]);
+    }
+}
