@@ -17,13 +17,7 @@ namespace ReportTax
 
         public static string GetRegistryData(RegistryKey root, string path, string name)
         {
-            string registData = "";
-            RegistryKey myKey = root.OpenSubKey(path, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey);
-            if (myKey != null)
-            {
-                registData = myKey.GetValue(name).ToString();
-            }
-            return registData;
+            return cspinterface.RegistryData.GetRegistryData(root, path, name);
         }
 
         public static string GetRemoteRegistryData(string path, string name, string server)

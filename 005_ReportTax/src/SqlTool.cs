@@ -169,7 +169,7 @@ namespace ReportTax
         /// <param name="connStr">ݿ</param>
         /// <param name="sql">sql</param>
         /// <param name="parameters">SqlParameter</param>
-        public static DataTable ExecuteDataTable(string connStr, string sql, SqlParameter[] parameters)
+        public static DataTable ExecuteDataTable(string connStr, string sql, params SqlParameter[] parameters)
         {
             using (SqlConnection conn = new SqlConnection(connStr))
             {

@@ -8,7 +8,7 @@ what was posted); unknown paths get 404. The host stub.admin reads (GET /state) 
 (POST /state) that state."""
 import argparse, json, os
 import core
-import svc_dataexport, svc_csp  # noqa: F401  (each module registers its routes)
+import svc_dataexport, svc_csp, svc_tax  # noqa: F401  (each module registers its routes)
 
 
 def main():
