@@ -149,7 +149,9 @@ public class CloudPlatformTests
         content.UrlDataDic.Add("appKey", "");
         content.UrlDataDic.Add("client_secret", "caller");
         content.UrlDataDic.Add("x", "1");
-        Assert.Contains("404", Assert.Throws<System.Net.WebException>(() => new CSPRequest(content).Execute()).Message);
+        var refused = Assert.Throws<System.Net.WebException>(() => new CSPRequest(content).Execute());
+        refused.Response.Close();
+        Assert.Contains("404", refused.Message);
         Assert.Equal("rallatix-app-key", content.UrlDataDic["appKey"]);
         Assert.Equal("rallatix-client-secret", content.UrlDataDic["client_secret"]);
         string shown = content.ToString();

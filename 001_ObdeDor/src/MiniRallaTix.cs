@@ -236,6 +236,7 @@ namespace ObdeDor
             this.dSkinContextMenuStrip1.TitleRadius = 4;
             this.dSkinContextMenuStrip1.TitleRadiusStyle = DSkin.Common.RoundStyle.All;
             this.dSkinContextMenuStrip1.Opening += new System.ComponentModel.CancelEventHandler(this.dSkinContextMenuStrip1_Opening);
+            this.ContextMenuStrip = this.dSkinContextMenuStrip1;
             // 
             // 隐藏弹窗ToolStripMenuItem
             // 

@@ -531,11 +531,11 @@ namespace ObdeDor
             if (obj_update.Updatecheck())
             {
                 string url = obj_update.Url;
-                // ApplicationBase already ends with a separator, so this argument ends in two
-                // backslashes before the closing quote. Windows argument parsing reads that as one
-                // backslash followed by the end of the quoted path. With only one backslash, the
-                // quote would be escaped instead.
-                string file = "\"" + AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "\\" + "\"";
+                // The folder's own separator is trimmed and two backslashes end the argument before
+                // the closing quote, whatever separator ApplicationBase ends with (\ on Windows, /
+                // under Mono). Windows argument parsing, and Mono's, read that as one backslash
+                // followed by the end of the quoted path; with only one, the quote would be escaped.
+                string file = "\"" + AppDomain.CurrentDomain.SetupInformation.ApplicationBase.TrimEnd('\\', '/') + "\\\\" + "\"";
                 string name = System.Diagnostics.Process.GetCurrentProcess().ProcessName;
                 // Each run gets a new GUID folder under the temp path, so files from an earlier
                 // update cannot collide.

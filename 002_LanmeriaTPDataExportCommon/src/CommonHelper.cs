@@ -237,8 +237,9 @@ namespace Lanmeria.TP.DataExport.Common
                     strBuilder = JsonConvert.DeserializeObject<ServiceReturnObject>(new StreamReader(response.GetResponseStream(), Encoding.UTF8).ReadToEnd());
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                (ex as WebException)?.Response?.Close();
                 strBuilder = null;
             }
             return strBuilder;
@@ -443,7 +444,9 @@ namespace Lanmeria.TP.DataExport.Common
                 WriteLogs(UserLoginUrl + username);
                 webReq.Method = "GET";
                 webReq.UserAgent = DefaultUserAgent;
-                string kk = new StreamReader(((HttpWebResponse)webReq.GetResponse()).GetResponseStream(), Encoding.UTF8).ReadToEnd();
+                string kk;
+                using (WebResponse response = webReq.GetResponse())
+                    kk = new StreamReader(response.GetResponseStream(), Encoding.UTF8).ReadToEnd();
                 WriteLogs(kk);
                 RootObject obj = JsonConvert.DeserializeObject<RootObject>(kk);
                 result = string.IsNullOrEmpty(obj.data.org_id) ? obj.data.user_id : obj.data.org_id;

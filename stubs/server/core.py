@@ -6,6 +6,7 @@ from urllib.parse import urlsplit, parse_qs, unquote_plus
 LOCK = threading.RLock()
 STATE = {"users": [], "posts": {}}
 ROUTES = []
+FILES = {}  # "host/path" -> (content type, bytes), given through stub.admin/files/<host>/<path>
 CERTS = {}
 ARGS = None
 
@@ -91,6 +92,13 @@ def admin_merge(r):
         return 200, {"result": True}
 
 
+@route("PUT|POST", r"stub\.admin", r"/files/.+")
+def admin_file(r):
+    with LOCK:
+        FILES[r.path[len("/files/"):]] = (r.headers.get("Content-Type") or "application/octet-stream", r.body)
+        return 200, {"result": True, "bytes": len(r.body)}
+
+
 # ---- TLS ----
 def cert_for(host):
     with LOCK:
@@ -144,7 +152,8 @@ class Handler(BaseHTTPRequestHandler):
         body = self.rfile.read(n) if n else b""
         req = Req(self.command, host, unquote_plus(parts.path) if "%" in parts.path else parts.path, parts.query, self.headers, body)
         self.log_message("%s %s%s", self.command, host, req.path)
-        out = (404, {"error": "not found", "host": host, "path": req.path})
+        f = FILES.get(host + req.path) if self.command == "GET" else None
+        out = (200, f[1], f[0]) if f else (404, {"error": "not found", "host": host, "path": req.path})
         for method, hosts, path, fn in ROUTES:
             if re.fullmatch(method, self.command) and hosts.fullmatch(host) and path.match(req.path):
                 try:
@@ -163,6 +172,10 @@ class Handler(BaseHTTPRequestHandler):
         self.send_response(status)
         self.send_header("Content-Type", ctype)
         self.send_header("Content-Length", str(len(data)))
+        # One request per connection: a client's idle kept-alive tunnels would hold its few
+        # connections to the proxy and starve its next requests.
+        self.send_header("Connection", "close")
+        self.close_connection = True
         self.end_headers()
         if self.command != "HEAD":
             self.wfile.write(data)

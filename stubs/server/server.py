@@ -5,10 +5,10 @@ It is the HTTP/HTTPS proxy of the process under test: plain requests arrive with
 CONNECT is answered with TLS for the requested name (certificates signed by the run's CA through
 the openssl command). Each service answers from what it receives and from its own state (seed.json,
 what was posted); unknown paths get 404. The host stub.admin reads (GET /state) and merges into
-(POST /state) that state."""
+(POST /state) that state; PUT stub.admin/files/<host>/<path> gives a file that GET <host>/<path> serves."""
 import argparse, json, os
 import core
-import svc_dataexport, svc_csp, svc_tax  # noqa: F401  (each module registers its routes)
+import svc_dataexport, svc_csp, svc_tax, svc_robot  # noqa: F401  (each module registers its routes)
 
 
 def main():

@@ -27,6 +27,7 @@ namespace ObdeDor.Pages
         [JSFunction]
         public void handleSelect(string a, JsValue b, JsValue c)
         {
+            activeIndex = a;
         }
 
     }

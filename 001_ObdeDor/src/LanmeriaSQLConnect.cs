@@ -1,0 +1,32 @@
+using System;
+using Microsoft.Win32;
+
+namespace ObdeDor
+{
+    /// <summary>
+    /// 注册表中的畅捷通产品信息: keys under HKLM\SOFTWARE (the 32-bit view on a 64-bit system).
+    /// </summary>
+    public class LanmeriaSQLConnect
+    {
+        private static string Software
+        {
+            get { return Environment.Is64BitOperatingSystem ? @"SOFTWARE\Wow6432Node\" : @"SOFTWARE\"; }
+        }
+
+        public bool IsRegeditExit(string name, string path)
+        {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(Software + path))
+            {
+                return key != null && key.GetValue(name) != null;
+            }
+        }
+
+        public string GetRegistData(string name, string path)
+        {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(Software + path))
+            {
+                return key == null ? "" : Convert.ToString(key.GetValue(name));
+            }
+        }
+    }
+}
