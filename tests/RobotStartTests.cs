@@ -185,6 +185,22 @@ public class RobotStartTests
         }
     }
 
+    // Calls the menu page's handleSelect from the main window's browser as the page script does.
+    static string Select(string index)
+    {
+        var browser = ((RallatixForm)Application.OpenForms["RallatixForm"]).Browser;
+        var page = browser.Pages.OfType<ObdeDor.Pages.mainframe>().First();
+        browser.Call(page, typeof(ObdeDor.Pages.mainframe).GetMethod("handleSelect"), new[] { index, "", "" });
+        return page.activeIndex + " | " + browser.LogLines.Last();
+    }
+
+    [Fact]
+    public void TheMenuPageSelectsTheIndexItIsGiven()
+    {
+        using (var r = Robot.Start(new string[0]))
+            Assert.Equal("3 | mainframe.activeIndex = 3", r.Read(() => Select("3")));
+    }
+
     class Mascot : MiniRallaTix
     {
         public void Leave(int x, int y)

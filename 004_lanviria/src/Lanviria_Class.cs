@@ -25,6 +25,8 @@ namespace lanviria
             string strUpPath = GetUPPath();
             strUpPath = strUpPath + "\\Rallatix\\服宝智能机器人.exe";
             string s_arg = Json("T3msg", cAcc_Id, iYear, cUser_Id, cSub_id, cAuth, cSource, cTime, code, expand1, expand2, expand3);
+            // The started program takes its folder from the path it is started by, so that path
+            // uses the system's separator (under Mono a "\" would not count as one).
             if (File.Exists(strUpPath))
             {
                 Process[] ps = Process.GetProcesses();
@@ -45,7 +47,7 @@ namespace lanviria
                     }
                 }
                 ProcessStartInfo psi = new ProcessStartInfo();
-                psi.FileName = strUpPath;
+                psi.FileName = strUpPath.Replace('\\', Path.DirectorySeparatorChar);
                 psi.Arguments = "-T3msg " + QuoteArgument(s_arg);
                 psi.WindowStyle = ProcessWindowStyle.Normal;
                 Process.Start(psi);
@@ -56,7 +58,7 @@ namespace lanviria
                 // incomplete never gets its other files refreshed here.
                 Update2();
                 ProcessStartInfo psi = new ProcessStartInfo();
-                psi.FileName = strUpPath;
+                psi.FileName = strUpPath.Replace('\\', Path.DirectorySeparatorChar);
                 psi.Arguments = "-T3msg " + QuoteArgument(s_arg);
                 psi.WindowStyle = ProcessWindowStyle.Normal;
                 Process.Start(psi);
@@ -105,6 +107,8 @@ namespace lanviria
             list.Add(@"WebKitBrowser.dll");
             list.Add(@"WebKitBrowser.dll.manifest");
             list.Add(@"服宝智能机器人.exe");
+            list.Add(@"DSkin.dll");
+            list.Add(@"System.Management.dll");
 
             string up = GetUPPath();//获取上级目录
             string dir = up + "\\Rallatix" ;
