@@ -18,10 +18,11 @@ static class Robot
         internal Host Host;
         public bool Started;
         public T Read<T>(Func<T> f) { return Host.Invoke(f); }
-        /// <summary>Closes the robot's windows; the domain stays loaded (unloading it upsets Mono's TLS).</summary>
+        /// <summary>Closes the robot's windows and unloads its domain, as the process would end.</summary>
         public void Dispose()
         {
             Host.Close();
+            AppDomain.Unload(Domain);
         }
     }
 

@@ -21,6 +21,16 @@ namespace ObdeDor
             }
         }
 
+        /// <summary>
+        /// Points SqlCompose at the server T3 logs in to (the first of the Login\GL servers), else
+        /// at this machine.
+        /// </summary>
+        public static void Rreg()
+        {
+            string server = new LanmeriaSQLConnect().GetRegistData("Server", @"UFSOFT\UF2000\2.0\Login\GL").Split(',')[0];
+            SqlCompose.ConnectionString = "server=" + (server == "" ? "." : server) + ";database=UFSystem;integrated security=SSPI;Connection Timeout=5";
+        }
+
         public string GetRegistData(string name, string path)
         {
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(Software + path))

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using DSkin.DirectUI;
 
@@ -20,6 +23,50 @@ namespace ObdeDor
             StartPosition = FormStartPosition.CenterScreen;
             Controls.Add(Browser);
             Browser.LoadUrl(url);
+            SocketServer server = new SocketServer();
+            server.T3msginput += T3msginput;
+            server.Star();
+            if (rallatixMain.t3_msg.Count > 0)
+            {
+                Report(rallatixMain.t3_msg);
+            }
+            new Thread(new Usage_info { type = "start" }.Send_Start_Exit) { IsBackground = true }.Start();
+            FormClosed += (s, e) => new Usage_info { type = "exit" }.Send_Start_Exit();
+        }
+
+        /// <summary>
+        /// A T3/T6 message while the robot runs: it becomes the launch message, is reported, and
+        /// the window comes forward.
+        /// </summary>
+        private void T3msginput(object t3msg)
+        {
+            Dictionary<string, string> msg = new Dictionary<string, string>((Dictionary<string, string>)t3msg);
+            rallatixMain.t3_msg = msg;
+            Report(msg);
+            BeginInvoke(new Action(() =>
+            {
+                WindowState = FormWindowState.Normal;
+                Activate();
+            }));
+        }
+
+        /// <summary>
+        /// Sends the usage report of a launch message, off the UI thread.
+        /// </summary>
+        private static void Report(Dictionary<string, string> msg)
+        {
+            rallatixMain.cAcc_Id = msg["cAcc_Id"];
+            Usage_info info = new Usage_info
+            {
+                CAcc_Id = msg["cAcc_Id"],
+                IYear = msg["iYear"],
+                CUser_Id = msg["cUser_Id"],
+                CSub_id = msg["cSub_id"],
+                CAuth = msg["cAuth"],
+                CSource = msg["cSource"],
+                CTime = msg["cTime"]
+            };
+            new Thread(info.Start) { IsBackground = true }.Start();
         }
 
         /// <summary>

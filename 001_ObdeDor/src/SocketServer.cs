@@ -44,7 +44,14 @@ namespace ObdeDor
             string @string = System.Text.Encoding.UTF8.GetString(array, 0, num);
             if (!string.IsNullOrEmpty(@string))
             {
-                this.Json_msg(@string);
+                // A message that is not JSON or lacks a key is dropped; the server goes on listening.
+                try
+                {
+                    this.Json_msg(@string);
+                }
+                catch (Exception)
+                {
+                }
             }
             System.Threading.Thread.Sleep(2);
             socket.BeginAccept(new AsyncCallback(this.AcceptCallBack), socket);

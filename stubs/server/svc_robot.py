@@ -31,5 +31,34 @@ def corpus(r):
 
 @route("POST", SITE, r"/robot/api/followrich/click-rallatix")
 def click_rallatix(r):
-    n = store(r.host + r.path, r.args())
-    return 200, {"res": True, "count": n}
+    return report(r, ["product"])
+
+
+def report(r, required):
+    """Stores a report as it comes; the site refuses ({"res":false}) one that lacks a required
+    field, or every one while the state says "site_refuses"."""
+    fields = r.args()
+    store(r.host + r.path, fields)
+    with LOCK:
+        refused = STATE.get("site_refuses") or any(not fields.get(k) for k in required)
+    return 200, {"res": not refused}
+
+
+@route("POST", SITE, r"/robot/api/ambush/rallatix-ambushv1")
+def ambush_t3(r):
+    return report(r, ["toolsdata"])
+
+
+@route("POST", SITE, r"/robot/api/ambush/t6-ambush")
+def ambush_t6(r):
+    return report(r, ["cpu_id", "rallatix_id"])
+
+
+@route("POST", SITE, r"/robot/api/followrich/(click-shutter|rallatix-click)|/robot/api/tplus-expand/t3-expand-tplus")
+def followrich(r):
+    return report(r, [])
+
+
+@route("POST", r"(test-)?data\.service\.example", r"/fubaodata/api/rallatix-soft/rallatix-infos")
+def rallatix_infos(r):
+    return report(r, ["type", "product"])
