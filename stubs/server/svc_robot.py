@@ -62,3 +62,9 @@ def followrich(r):
 @route("POST", r"(test-)?data\.service\.example", r"/fubaodata/api/rallatix-soft/rallatix-infos")
 def rallatix_infos(r):
     return report(r, ["type", "product"])
+
+
+@route("POST", SITE, r"/partner_api/system-polling/create")
+def system_polling(r):
+    n = store(r.host + r.path, r.args())
+    return 200, {"result": True, "id": n}

@@ -34,6 +34,12 @@ namespace ObdeDor.SystemMedical
         private List<ProductInfo> Info = new List<ProductInfo>();
 
         /// <summary>
+        /// The title and text of the tip the robot popped during this check, if it popped one.
+        /// </summary>
+        public string PopupTitle { get; set; }
+        public string PopupText { get; set; }
+
+        /// <summary>
         /// 开始体检
         /// </summary>
         public void Start()
@@ -200,7 +206,7 @@ namespace ObdeDor.SystemMedical
             if (string.IsNullOrEmpty(rallatixMain.code))
             {
                 SQLite ssj = new SQLite("rallatix_config.db");
-                return rallatixMain.code = ssj.ExecuteReader("SELECT value FROM RallaTixConfig where item='usercode'");
+                return rallatixMain.code = ssj.ExecuteReader("SELECT value FROM RallaTixConfig where item='usercode'", 0, 0);
             }
             else
             {
@@ -217,7 +223,7 @@ namespace ObdeDor.SystemMedical
             try
             {
                 SQLite ssj = new SQLite("rallatix_config.db");
-                return ssj.ExecuteReader("SELECT value FROM RallaTixConfig where item='Dogcode'");
+                return ssj.ExecuteReader("SELECT value FROM RallaTixConfig where item='Dogcode'", 0, 0);
             }
             catch (Exception ex)
             {
@@ -396,9 +402,11 @@ namespace ObdeDor.SystemMedical
         public void GetWindowsFreeSpace()
         {
             //获取windows(系统盘)盘符
-            string str_HardDiskName = System.IO.Path.GetDirectoryName(Environment.GetFolderPath(Environment.SpecialFolder.Windows));
-            // GetDirectoryName of the Windows folder gives its parent, for example "C:\". This
-            // matches DriveInfo.Name exactly, including the trailing backslash.
+            // The root of the Windows folder, for example "C:\", matches DriveInfo.Name exactly,
+            // including the trailing backslash. Where there is no Windows folder (under Mono it is
+            // ""), the drive of the program folder stands for the system drive.
+            string windows = Environment.GetFolderPath(Environment.SpecialFolder.Windows);
+            string str_HardDiskName = System.IO.Path.GetPathRoot(windows == "" ? AppDomain.CurrentDomain.BaseDirectory : windows);
             systeminfo.WindowsFreeSpace = GetHardDiskFreeSpace(str_HardDiskName);
             systeminfo.WindowsFreeSpaceB = GetFileSize(systeminfo.WindowsFreeSpace);
         }
@@ -498,7 +506,7 @@ namespace ObdeDor.SystemMedical
                 // On failure, the SQL fields keep their previous values.
                 string conn = "server=.;database=master;integrated security=SSPI";
                 string sql = "select @@VERSION";
-                DataSet ds = SqlHelper.SqlHelper.ExecuteDataset(conn, CommandType.Text, sql);
+                DataSet ds = SQLHelper.SqlHelper.ExecuteDataset(conn, CommandType.Text, sql);
                 //返回数据集并且数据集不为空
                 if (CheckDataSetNotEmpty(ds))
                 {
@@ -535,7 +543,7 @@ namespace ObdeDor.SystemMedical
                 //创建测试连接字符串
                 string connectionString = @"  Data Source=" + dataSource + ";Initial Catalog=" + initialCatalog + ";User ID=" + userId + ";Password=" + userPswd + ";Persist Security Info=True;" + "Connection Lifetime=2;";
                 string sql = "select @@VERSION";
-                DataSet ds = SqlHelper.SqlHelper.ExecuteDataset(connectionString, CommandType.Text, sql);
+                DataSet ds = SQLHelper.SqlHelper.ExecuteDataset(connectionString, CommandType.Text, sql);
                 // A successful sa login with an empty password sets true. Any exception, for
                 // whatever reason, sets false.
                 systeminfo.SQLPassWord = true;
@@ -599,7 +607,7 @@ namespace ObdeDor.SystemMedical
                 // uftsystem is placed directly into a three-part name, so it must be a bare
                 // database name. Paths are grouped so that each distinct path is checked once.
                 string sql1 = "select backupPath from  " + uftsystem + "..EAP_BackupPlan  where state=1  GROUP BY backupPath";
-                DataSet ds1 = SqlHelper.SqlHelper.ExecuteDataset(con, CommandType.Text, sql1);
+                DataSet ds1 = SQLHelper.SqlHelper.ExecuteDataset(con, CommandType.Text, sql1);
                 //返回数据集并且数据集不为空 并检查是否设置自动备份
                 if (CheckDataSetNotEmpty(ds1))
                 {               
@@ -664,7 +672,7 @@ left outer join
 FROM          " + uftsystem + @"..EAP_BackupPlan INNER JOIN
  " + uftsystem + @"..EAP_BackupPlans ON  " + uftsystem + @"..EAP_BackupPlan.Plan_Id =  " + uftsystem + @"..EAP_BackupPlans.Plan_Id where state=1)b
  on a.ua_cAcc_Id=b.cAcc_Id where cAcc_Id is null";
-            DataSet ds2 = SqlHelper.SqlHelper.ExecuteDataset(con, CommandType.Text, sql2);
+            DataSet ds2 = SQLHelper.SqlHelper.ExecuteDataset(con, CommandType.Text, sql2);
 
 
             if (CheckDataSetNotEmpty(ds2))
@@ -704,7 +712,7 @@ FROM          " + uftsystem + @"..EAP_BackupPlan INNER JOIN
                 // This always reads UFSystem, whatever database the connection string names.
                 // Active T3 plans are those with nstate=0.
                 string sql1 = "select cBackupPath from UFSystem..UA_BackupPlan where nstate=0 GROUP BY cBackupPath";
-                DataSet ds1 = SqlHelper.SqlHelper.ExecuteDataset(con, CommandType.Text, sql1);
+                DataSet ds1 = SQLHelper.SqlHelper.ExecuteDataset(con, CommandType.Text, sql1);
                 //返回数据集并且数据集不为空 并检查是否设置自动备份
                 if (CheckDataSetNotEmpty(ds1))
                 {
@@ -762,7 +770,7 @@ FROM         UFSystem.dbo.UA_BackupPlan INNER JOIN
                       UFSystem.dbo.UA_BackupPlans ON UFSystem.dbo.UA_BackupPlan.cPlan_Id = UFSystem.dbo.UA_BackupPlans.cPlan_Id
 WHERE     (UFSystem.dbo.UA_BackupPlan.cPlanType = 0  and nstate=0))b on a.ua_cAcc_Id=b.cAcc_Id where cAcc_Id is null
 ";
-            DataSet ds2 = SqlHelper.SqlHelper.ExecuteDataset(con, CommandType.Text, sql2);
+            DataSet ds2 = SQLHelper.SqlHelper.ExecuteDataset(con, CommandType.Text, sql2);
 
 
             // If no account lacks a type-0 plan, the product counts as covered without running the
@@ -781,7 +789,7 @@ FROM         UFSystem..UA_BackupPlan INNER JOIN
                       UFSystem..UA_BackupPlans ON UFSystem.dbo.UA_BackupPlan.cPlan_Id = UFSystem.dbo.UA_BackupPlans.cPlan_Id
 WHERE     (UFSystem.dbo.UA_BackupPlan.cPlanType = 1  and nstate=0))b on a.sub_cAcc_Id=b.cAcc_Id and a.iYear=b.iYear  where cAcc_Id is null";
 
-                DataSet ds3 = SqlHelper.SqlHelper.ExecuteDataset(con, CommandType.Text, sql3);
+                DataSet ds3 = SQLHelper.SqlHelper.ExecuteDataset(con, CommandType.Text, sql3);
 
                 if (CheckDataSetNotEmpty(ds3))
                 {
@@ -855,7 +863,7 @@ WHERE     (UFSystem.dbo.UA_BackupPlan.cPlanType = 1  and nstate=0))b on a.sub_cA
             // Runs DBCC CHECKDB on every database in the instance, including system databases.
             // Names are escaped by doubling single quotes.
             string sql = "select name from master..sysdatabases Group BY Name";
-            DataSet ds = SqlHelper.SqlHelper.ExecuteDataset(con, CommandType.Text, sql);
+            DataSet ds = SQLHelper.SqlHelper.ExecuteDataset(con, CommandType.Text, sql);
             if (CheckDataSetNotEmpty(ds))
             {
                 foreach (DataRow dr in ds.Tables[0].Rows)
@@ -863,7 +871,7 @@ WHERE     (UFSystem.dbo.UA_BackupPlan.cPlanType = 1  and nstate=0))b on a.sub_cA
                     string str_sql = "dbcc checkdb('" + dr[0].ToString().Replace("'", "''") + "') with NO_INFOMSGS";
                     try
                     {
-                        SqlHelper.SqlHelper.ExecuteNonQuery(con, CommandType.Text, str_sql);
+                        SQLHelper.SqlHelper.ExecuteNonQuery(con, CommandType.Text, str_sql);
                         I.Add(true);
                     }
                     catch (Exception ex)
@@ -950,7 +958,10 @@ WHERE     (UFSystem.dbo.UA_BackupPlan.cPlanType = 1  and nstate=0))b on a.sub_cA
                     azparea = Info.Count > 0 ? GetFileSize(GetHardDiskFreeSpace(System.IO.Path.GetDirectoryName(Info[0].ProductPath))) : "",
                     sqlbb = systeminfo.SQLVersionName,
                     sqldlkl = systeminfo.SQLPassWord ? "有" : "无",
-                    databflj = systeminfo.AutoBackupPath
+                    databflj = systeminfo.AutoBackupPath,
+                    ycjj = PopupText == null ? "" : "1",
+                    rytd = PopupTitle ?? "",
+                    xysd = PopupText ?? ""
                 };
                 http.Create<string>(
                         HttpMethod.Post,
