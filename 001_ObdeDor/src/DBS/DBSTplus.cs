@@ -1,7 +1,6 @@
 using DSkin.Common;
 using ObdeDor;
 using ObdeDor.DBS;
-using ObdeDor.DBSxxxxxxx;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SQLHelper;

@@ -4,11 +4,7 @@ using DSkin.Forms;
 using FSLib.Extension;
 using ObdeDor.DB;
 using ObdeDor.DBS;
-using ObdeDor.FuWu;
-using ObdeDor.MY;
 using ObdeDor.Properties;
-using ObdeDor.SQL;
-using ObdeDor.System_Set;
 using System;
 using System.Diagnostics;
 
