@@ -41,7 +41,9 @@ static class Robot
             for (int i = 0; i < 300 && main == null && thread.IsAlive; i++)
             {
                 Thread.Sleep(100);
-                main = Application.OpenForms["RallatixForm"];
+                // Mono lists a form while its constructor still runs: wait until it is shown.
+                Form f = Application.OpenForms["RallatixForm"];
+                main = f != null && f.IsHandleCreated && f.Visible ? f : null;
             }
             return main != null;
         }
