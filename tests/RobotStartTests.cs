@@ -203,6 +203,8 @@ public class RobotStartTests
 
     class Mascot : MiniRallaTix
     {
+        public void DoubleClickIt() { OnDoubleClick(EventArgs.Empty); }
+
         public void Leave(int x, int y)
         {
             Location = new System.Drawing.Point(x, y);
@@ -231,6 +233,15 @@ public class RobotStartTests
             m.Leave(300, 200);
             Assert.Equal(new System.Drawing.Point(300, 200), m.Location);
         }
+    }
+
+    [Fact]
+    public void ADoubleClickOnTheMascotPostsTheClickReport()
+    {
+        string key = "service.robot-update.example/robot/api/followrich/click-rallatix";
+        int before = Stub.Posts(key).Count;
+        using (var m = new Mascot()) m.DoubleClickIt();
+        Assert.True(System.Threading.SpinWait.SpinUntil(() => Stub.Posts(key).Count > before, 10000));
     }
 
     [Fact]

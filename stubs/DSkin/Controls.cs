@@ -119,7 +119,8 @@ namespace DSkin.Controls
         protected override void OnPaint(PaintEventArgs e)
         {
             string plain = System.Text.RegularExpressions.Regex.Replace(Text ?? "", "<[^>]*>", "");
-            TextRenderer.DrawText(e.Graphics, plain, Font, ClientRectangle, ForeColor, TextFormatFlags.WordBreak);
+            // HTML text is black unless a style says otherwise; a transparent ForeColor says nothing.
+            TextRenderer.DrawText(e.Graphics, plain, Font, ClientRectangle, ForeColor.A == 0 ? Color.Black : ForeColor, TextFormatFlags.WordBreak);
         }
     }
 }
