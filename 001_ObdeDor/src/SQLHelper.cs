@@ -20,6 +20,31 @@ namespace SQLHelper
             return ds;
         }
 
+        /// <summary>
+        /// Writes every row of the table into the named table (its columns matched by name).
+        /// </summary>
+        public static void ExecuteNonQuery(string connectionString, string tableName, DataTable table)
+        {
+            using (SqlBulkCopy copy = new SqlBulkCopy(connectionString) { DestinationTableName = tableName })
+            {
+                foreach (DataColumn c in table.Columns)
+                    copy.ColumnMappings.Add(c.ColumnName, c.ColumnName);
+                copy.WriteToServer(table);
+            }
+        }
+
+        /// <summary>
+        /// The server's version, e.g. 11.00.5058.
+        /// </summary>
+        public static string GetSQLServerVersion(string connectionString)
+        {
+            using (SqlConnection conn = new SqlConnection(connectionString))
+            {
+                conn.Open();
+                return conn.ServerVersion;
+            }
+        }
+
         public static int ExecuteNonQuery(string connectionString, CommandType commandType, string commandText)
         {
             using (SqlConnection conn = new SqlConnection(connectionString))

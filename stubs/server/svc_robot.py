@@ -68,3 +68,32 @@ def rallatix_infos(r):
 def system_polling(r):
     n = store(r.host + r.path, r.args())
     return 200, {"result": True, "id": n}
+
+
+@route("POST", SITE, r"/robot/api/dbs/accounts")
+def dbs_accounts(r):
+    """Account backup: keeps each packed account (content[].Info) by org and account number."""
+    try:
+        body = r.json()
+    except ValueError:
+        return 400, {"result": False, "msg": "body is not JSON"}
+    with LOCK:
+        org = STATE.setdefault("dbs", {}).setdefault(body.get("org_id") or "", {})
+        for d in body.get("content") or []:
+            org[d.get("DsName")] = {"content": d.get("Info"), "product": body.get("product")}
+    return 200, {"result": True, "count": len(body.get("content") or [])}
+
+
+@route("GET", SITE, r"/robot/api/dbs/restore")
+def dbs_restore(r):
+    with LOCK:
+        acc = STATE.get("dbs", {}).get(r.query.get("identify", ""), {}).get(r.query.get("datanum", ""))
+    if acc is None:
+        return 404, {"result": False, "msg": "no such account for this org"}
+    return 200, {"result": True, "data": {"content": acc["content"], "product": acc["product"]}}
+
+
+@route("POST", SITE, r"/robot/api/dbs/restore-acc-num")
+def dbs_restore_num(r):
+    store(r.host + r.path, r.args())
+    return 200, {"result": True}
