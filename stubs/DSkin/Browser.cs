@@ -70,8 +70,12 @@ namespace DSkin.DirectUI
         readonly FlowLayoutPanel pagesPanel = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoScroll = true, FlowDirection = FlowDirection.TopDown, WrapContents = false };
         readonly TextBox source = new TextBox { Dock = DockStyle.Top, Height = 120, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, Name = "source" };
 
+        readonly List<string> lines = new List<string>();
+
         public List<MiniBlinkPage> Pages { get; } = new List<MiniBlinkPage>();
-        public IEnumerable<string> LogLines { get { return log.Items.Cast<string>(); } }
+
+        /// <summary>What the list shows, kept at once whatever thread logs it.</summary>
+        public IEnumerable<string> LogLines { get { lock (lines) return lines.ToList(); } }
 
         public MiniblinkBrowser()
         {
@@ -82,7 +86,13 @@ namespace DSkin.DirectUI
 
         internal void Log(string line)
         {
-            if (InvokeRequired) { BeginInvoke(new Action(() => Log(line))); return; }
+            lock (lines) lines.Add(line);
+            Show(line);
+        }
+
+        void Show(string line)
+        {
+            if (InvokeRequired) { BeginInvoke(new Action(() => Show(line))); return; }
             log.Items.Add(line);
             log.TopIndex = log.Items.Count - 1;
         }
