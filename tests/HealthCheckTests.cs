@@ -18,7 +18,7 @@ public class HealthCheckTests
     {
         Assert.Equal("1023B", System_Medical.GetFileSize(1023));
         Assert.Equal("1.0K", System_Medical.GetFileSize(1024));
-        Assert.Equal("1024.0K", System_Medical.GetFileSize(1024 * 1024 - 1).Replace("1024.0K", "1024.0K"));
+        Assert.Equal("1024.0K", System_Medical.GetFileSize(1024 * 1024 - 1));
         Assert.Equal("1.0M", System_Medical.GetFileSize(1024 * 1024));
         Assert.Equal("3.0G", System_Medical.GetFileSize(3L << 30));
         Assert.Equal("1.0T", System_Medical.GetFileSize(1L << 40));

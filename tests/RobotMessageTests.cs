@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using Mono.Data.Sqlite;
 using Newtonsoft.Json.Linq;
 using ObdeDor;
 using Xunit;
@@ -30,12 +29,7 @@ public class RobotMessageTests
 
     static void DoNotDisturb(string value)
     {
-        using (var c = new SqliteConnection("Data Source=" + Robot.Dir + "rallatix_config.db"))
-        {
-            c.Open();
-            new SqliteCommand("DELETE FROM RallaTixConfig WHERE item='免打扰'", c).ExecuteNonQuery();
-            new SqliteCommand("INSERT INTO RallaTixConfig (item, value) VALUES ('免打扰', '" + value + "')", c).ExecuteNonQuery();
-        }
+        RobotStartTests.Exec("DELETE FROM RallaTixConfig WHERE item='免打扰'", "INSERT INTO RallaTixConfig (item, value) VALUES ('免打扰', '" + value + "')");
     }
 
     static string Msg() { return string.Join(",", rallatixMain.t3_msg.Select(kv => kv.Key + "=" + kv.Value)) + "|" + rallatixMain.cAcc_Id + "|" + rallatixMain.product + "|" + rallatixMain.T6SQLLike; }

@@ -29,7 +29,7 @@ public class RobotStartTests
         }
     }
 
-    static void Exec(params string[] sqls)
+    internal static void Exec(params string[] sqls)
     {
         using (var c = new SqliteConnection("Data Source=" + Db))
         {

@@ -1,4 +1,3 @@
-using System;
 using Microsoft.Win32;
 
 namespace ObdeDor
@@ -8,14 +7,9 @@ namespace ObdeDor
     /// </summary>
     public class LanmeriaSQLConnect
     {
-        private static string Software
-        {
-            get { return Environment.Is64BitOperatingSystem ? @"SOFTWARE\Wow6432Node\" : @"SOFTWARE\"; }
-        }
-
         public bool IsRegeditExit(string name, string path)
         {
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(Software + path))
+            using (RegistryKey key = DBS.RegistryHelper.Open("SOFTWARE", @"\" + path))
             {
                 return key != null && key.GetValue(name) != null;
             }
@@ -33,10 +27,7 @@ namespace ObdeDor
 
         public string GetRegistData(string name, string path)
         {
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(Software + path))
-            {
-                return key == null ? "" : Convert.ToString(key.GetValue(name));
-            }
+            return new DBS.RegistryHelper().GetRegistData(name, @"\" + path, "SOFTWARE");
         }
     }
 }

@@ -12,7 +12,7 @@ namespace SQLHelper
         {
             DataSet ds = new DataSet();
             using (SqlConnection conn = new SqlConnection(connectionString))
-            using (SqlCommand cmd = new SqlCommand(commandText, conn) { CommandType = commandType, CommandTimeout = 0 })
+            using (SqlCommand cmd = new SqlCommand(commandText, conn) { CommandType = commandType })
             using (SqlDataAdapter adapter = new SqlDataAdapter(cmd))
             {
                 adapter.Fill(ds);
@@ -48,7 +48,7 @@ namespace SQLHelper
         public static int ExecuteNonQuery(string connectionString, CommandType commandType, string commandText)
         {
             using (SqlConnection conn = new SqlConnection(connectionString))
-            using (SqlCommand cmd = new SqlCommand(commandText, conn) { CommandType = commandType, CommandTimeout = 0 })
+            using (SqlCommand cmd = new SqlCommand(commandText, conn) { CommandType = commandType })
             {
                 conn.Open();
                 return cmd.ExecuteNonQuery();

@@ -1,5 +1,4 @@
 using System.Data;
-using System.Data.SqlClient;
 
 namespace ObdeDor
 {
@@ -12,13 +11,7 @@ namespace ObdeDor
 
         public DataSet ExecuteSqlQuery(string sql)
         {
-            DataSet ds = new DataSet();
-            using (SqlConnection conn = new SqlConnection(ConnectionString))
-            using (SqlDataAdapter adapter = new SqlDataAdapter(sql, conn))
-            {
-                adapter.Fill(ds);
-            }
-            return ds;
+            return SQLHelper.SqlHelper.ExecuteDataset(ConnectionString, CommandType.Text, sql);
         }
     }
 

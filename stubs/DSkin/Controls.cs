@@ -110,17 +110,20 @@ namespace DSkin.Controls
                 base.Text = value;
                 if (AutoSizeHeightOnly)
                 {
-                    string plain = System.Text.RegularExpressions.Regex.Replace(value ?? "", "<[^>]*>", "");
-                    Height = TextRenderer.MeasureText(plain, Font, new Size(Width, int.MaxValue), TextFormatFlags.WordBreak).Height;
+                    Height = TextRenderer.MeasureText(Plain, Font, new Size(Width, int.MaxValue), TextFormatFlags.WordBreak).Height;
                 }
             }
         }
 
+        private string Plain
+        {
+            get { return System.Text.RegularExpressions.Regex.Replace(Text ?? "", "<[^>]*>", ""); }
+        }
+
         protected override void OnPaint(PaintEventArgs e)
         {
-            string plain = System.Text.RegularExpressions.Regex.Replace(Text ?? "", "<[^>]*>", "");
             // HTML text is black unless a style says otherwise; a transparent ForeColor says nothing.
-            TextRenderer.DrawText(e.Graphics, plain, Font, ClientRectangle, ForeColor.A == 0 ? Color.Black : ForeColor, TextFormatFlags.WordBreak);
+            TextRenderer.DrawText(e.Graphics, Plain, Font, ClientRectangle, ForeColor.A == 0 ? Color.Black : ForeColor, TextFormatFlags.WordBreak);
         }
     }
 }

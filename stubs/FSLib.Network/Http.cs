@@ -46,8 +46,6 @@ namespace FSLib.Network.Http
 
         /// <summary>The reply body; null when no reply came.</summary>
         public T ResponseContent { get; private set; }
-        public Exception Exception { get; private set; }
-        public bool IsSuccess { get; private set; }
 
         public HttpContext<T> Send()
         {
@@ -66,14 +64,10 @@ namespace FSLib.Network.Http
                     using (Stream s = request.GetRequestStream()) s.Write(body, 0, body.Length);
                 }
                 using (var response = (HttpWebResponse)request.GetResponse())
-                {
                     Read(response);
-                    IsSuccess = true;
-                }
             }
             catch (WebException ex)
             {
-                Exception = ex;
                 if (ex.Response != null)
                     using (ex.Response) Read((HttpWebResponse)ex.Response);
             }

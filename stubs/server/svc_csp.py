@@ -26,6 +26,12 @@ def app_error(r, *keys):
     return None
 
 
+def refused(r, *keys):
+    """The platform's refusal when the app credentials are not its own, else None."""
+    code = app_error(r, *keys)
+    return fail(code) if code else None
+
+
 def orgs():
     return STATE.setdefault("orgs", {})
 
@@ -62,8 +68,8 @@ def authenticate(r):
 @route("POST", CSP, r"/internal_api/v1/user/findUserByIdentify")
 def find_user_by_identify(r):
     with LOCK:
-        if app_error(r, "appKey"):
-            return fail(app_error(r, "appKey"))
+        if (bad := refused(r, "appKey")):
+            return bad
         u = find_user(body_json(r).get("userIdentify"))
         return 200, {"result": "true", "exists": "1" if u else "0", "userId": u["user_id"] if u else ""}
 
@@ -71,8 +77,8 @@ def find_user_by_identify(r):
 @route("GET", CSP, r"/internal_api/v1/(emailRegisterCode|mobileMsg)")
 def send_regist_code(r):
     with LOCK:
-        if app_error(r, "appKey"):
-            return fail(app_error(r, "appKey"))
+        if (bad := refused(r, "appKey")):
+            return bad
         identify = r.query.get("email") or r.query.get("mobile")
         if not identify:
             return fail("10004")
@@ -86,8 +92,8 @@ def send_regist_code(r):
 def register(r):
     with LOCK:
         keys = ("appKey", "client_id", "client_secret") if "Mobile" in r.path else ("appKey",)
-        if app_error(r, *keys):
-            return fail(app_error(r, *keys))
+        if (bad := refused(r, *keys)):
+            return bad
         b = body_json(r)
         identify = b.get("mobile") or b.get("email")
         if b.get("originCode") != STATE.get("csp_app", {}).get("originCode"):
@@ -107,8 +113,8 @@ def register(r):
 @route("GET", CSP, r"/api/v1/user")
 def user_orgs(r):
     with LOCK:
-        if app_error(r, "appKey"):
-            return fail(app_error(r, "appKey"))
+        if (bad := refused(r, "appKey")):
+            return bad
         u = token_user(r)
         if u is None:
             return fail("20106")
@@ -121,8 +127,8 @@ def user_orgs(r):
 @route("POST", CSP, r"/api/v1/orgUser/createNewOrg")
 def create_org(r):
     with LOCK:
-        if app_error(r, "appKey"):
-            return fail(app_error(r, "appKey"))
+        if (bad := refused(r, "appKey")):
+            return bad
         u = token_user(r)
         if u is None:
             return fail("20106")
@@ -160,8 +166,8 @@ def join_org(r):
 @route("POST", CSP, r"/special_api/v1/orgUser/judgeUsersInOrg")
 def judge_users(r):
     with LOCK:
-        if app_error(r, "appKey", "appSecret"):
-            return fail(app_error(r, "appKey", "appSecret"))
+        if (bad := refused(r, "appKey", "appSecret")):
+            return bad
         org = org_by_id(r.query.get("orgId"))
         if org is None:
             return fail("20204")
@@ -194,8 +200,8 @@ def set_external(r):
 @route("POST", CSP, r"/special_api/v1/orgExternal/findOrgExternalList")
 def find_external(r):
     with LOCK:
-        if app_error(r, "appKey", "appSecret"):
-            return fail(app_error(r, "appKey", "appSecret"))
+        if (bad := refused(r, "appKey", "appSecret")):
+            return bad
         ids = [i for i in r.query.get("orgIdList", "").split(",") if org_by_id(i)]
         return 200, {"result": "true", "orgExternalList": [{"orgId": i, "external": org_by_id(i)["external"]} for i in ids]}
 
@@ -207,8 +213,8 @@ def sub_infos(org, app_id=None):
 @route("POST", CSP, r"/api/v1/subscribe/orgSubUnlimitedApp")
 def subscribe(r):
     with LOCK:
-        if app_error(r, "appKey", "appSecret"):
-            return fail(app_error(r, "appKey", "appSecret"))
+        if (bad := refused(r, "appKey", "appSecret")):
+            return bad
         try:
             org_id = json.loads(r.query.get("param") or "{}").get("orgId")
         except ValueError:
@@ -227,8 +233,8 @@ def subscribe(r):
 @route("POST", CSP, r"/special_api/v1/subscribe/cancelOrgSubscribedAppSpec")
 def unsubscribe(r):
     with LOCK:
-        if app_error(r, "appKey", "appSecret"):
-            return fail(app_error(r, "appKey", "appSecret"))
+        if (bad := refused(r, "appKey", "appSecret")):
+            return bad
         org = org_by_id(r.query.get("orgId"))
         if org is None:
             return fail("20204")
@@ -242,8 +248,8 @@ def unsubscribe(r):
 @route("GET", CSP, r"/api/v1/subscribe/getOrgSubAppDetailInfo")
 def sub_detail(r):
     with LOCK:
-        if app_error(r, "appKey"):
-            return fail(app_error(r, "appKey"))
+        if (bad := refused(r, "appKey")):
+            return bad
         org, u = org_by_id(r.query.get("orgId")), token_user(r)
         if org is None or u is None or u["user_id"] not in org["members"]:
             return fail("20123")
@@ -253,8 +259,8 @@ def sub_detail(r):
 @route("POST", CSP, r"/special_api/v1/subscribe/findOrgSubAppDetailInfoList")
 def sub_detail_list(r):
     with LOCK:
-        if app_error(r, "appKey", "appSecret"):
-            return fail(app_error(r, "appKey", "appSecret"))
+        if (bad := refused(r, "appKey", "appSecret")):
+            return bad
         ids = [i for i in r.query.get("orgIds", "").split(",") if org_by_id(i)]
         app_ids = r.query.get("appIds", "").split(",")
         return 200, {"result": "true", "orgSubAppDetailInfoList": [
@@ -264,8 +270,8 @@ def sub_detail_list(r):
 @route("GET", CSP, r"/special_api/v1/organization/organizationUser")
 def organization_user(r):
     with LOCK:
-        if app_error(r, "appKey", "appSecret"):
-            return fail(app_error(r, "appKey", "appSecret"))
+        if (bad := refused(r, "appKey", "appSecret")):
+            return bad
         ident = r.query.get("orgIdentify", "")
         hit = [o for k, o in orgs().items() if ident == k or ident in map(str, o["external"].values())]
         if not hit:

@@ -121,7 +121,7 @@ namespace ObdeDor.DBS
 
         public static bool CheckDataSetNotEmpty(DataSet ds)
         {
-            return ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0;
+            return SystemMedical.System_Medical.CheckDataSetNotEmpty(ds);
         }
 
         /// <summary>
@@ -143,11 +143,16 @@ namespace ObdeDor.DBS
     {
         public string GetRegistData(string name, string path, string root)
         {
-            string view = Environment.Is64BitOperatingSystem ? root + @"\Wow6432Node" : root;
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(view + path))
+            using (RegistryKey key = Open(root, path))
             {
                 return key == null ? "" : Convert.ToString(key.GetValue(name));
             }
+        }
+
+        /// <summary>HKLM\root\path in the 32-bit view; null when missing.</summary>
+        internal static RegistryKey Open(string root, string path)
+        {
+            return Registry.LocalMachine.OpenSubKey((Environment.Is64BitOperatingSystem ? root + @"\Wow6432Node" : root) + path);
         }
     }
 }
