@@ -173,8 +173,11 @@ class Handler(BaseHTTPRequestHandler):
         self.send_header("Content-Type", ctype)
         self.send_header("Content-Length", str(len(data)))
         # One request per connection: a client's idle kept-alive tunnels would hold its few
-        # connections to the proxy and starve its next requests.
+        # connections to the proxy and starve its next requests. Mono reads a proxied plain
+        # request's answer by its Proxy-Connection header, and would reuse the closed connection.
         self.send_header("Connection", "close")
+        if not self.tunnel_host:
+            self.send_header("Proxy-Connection", "close")
         self.close_connection = True
         self.end_headers()
         if self.command != "HEAD":
