@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -42,5 +43,40 @@ public class LanviriaTests
         Assert.Equal("de\"mo\\", (string)o["cUser_Id"]);
         Assert.Equal("x\\\"y", (string)o["cAuth"]);
         Assert.Equal("", (string)o["expand3"]);
+    }
+
+    static void Launch()
+    {
+        AppDomain.CurrentDomain.SetData("returned", new lanviria.Lanviria_Class().T3_rallatix("x417", "2026", "lanviria", "GL", "1", "T3", "now"));
+    }
+
+    [Fact]
+    public void AMissingRobotIsCopiedStartedAndReportsItsLaunch()
+    {
+        string dir = Path.Combine(Directory.GetParent(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).FullName, "Rallatix");
+        if (Directory.Exists(dir)) Directory.Delete(dir, true);
+        const string Infos = "data.service.example/fubaodata/api/rallatix-soft/rallatix-infos";
+        int starts = Stub.Posts(Infos).Count(p => (string)p["type"] == "start");
+        var running = Process.GetProcesses().Select(p => p.Id).ToList();
+
+        // T3's process: its folder, with the trailing separator a process has, is where the robot is copied from.
+        AppDomain t3 = AppDomain.CreateDomain("T3", null, new AppDomainSetup { ApplicationBase = Robot.Dir });
+        t3.DoCallBack(Launch);
+        Assert.Equal(0, t3.GetData("returned"));
+        AppDomain.Unload(t3);
+        // Under Mono the robot's process is named for the runtime, not for its exe.
+        Process robot = Process.GetProcesses().Single(p => !running.Contains(p.Id) && p.ProcessName.StartsWith("mono"));
+        try
+        {
+            // The launch message's report goes the T3 or the T6 way, as the registry names the product.
+            Func<bool> reported = () => Stub.State()["posts"].ToString().Contains("x417") && Stub.Posts(Infos).Count(p => (string)p["type"] == "start") > starts;
+            for (int i = 0; i < 600 && !reported(); i++) Thread.Sleep(100);
+            Assert.True(reported());
+        }
+        finally
+        {
+            robot.Kill();
+            robot.WaitForExit();
+        }
     }
 }

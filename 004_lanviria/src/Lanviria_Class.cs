@@ -109,6 +109,9 @@ namespace lanviria
             list.Add(@"服宝智能机器人.exe");
             list.Add(@"DSkin.dll");
             list.Add(@"System.Management.dll");
+            list.Add(@"Lanmeria.TP.DataExport.Common.dll");
+            list.Add(@"BouncyCastle.Crypto.dll");
+            list.Add(@"System.ServiceProcess.dll");
 
             string up = GetUPPath();//获取上级目录
             string dir = up + "\\Rallatix" ;
