@@ -9,6 +9,8 @@ using Xunit;
 
 public class LanviriaTests
 {
+    // T3_rallatix installs and starts the robot in ..\Rallatix beside this folder.
+    static readonly string Installed = Path.Combine(Directory.GetParent(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).FullName, "Rallatix");
     static readonly string[] Names = { "cAcc_Id", "iYear", "cUser_Id", "cSub_id", "cAuth", "cSource", "cTime", "code", "expand1", "expand2", "expand3" };
 
     [Fact]
@@ -24,9 +26,8 @@ public class LanviriaTests
     [Fact]
     public void StartPathKeepsQuotesAndTrailingBackslashesWhole()
     {
-        // T3_rallatix starts ..\Rallatix\服宝智能机器人.exe beside this folder: a script there records its arguments.
-        string up = Directory.GetParent(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).FullName;
-        string dir = Path.Combine(up, "Rallatix"), outFile = Path.Combine(dir, "args.txt");
+        // A script in place of the installed robot records its arguments.
+        string dir = Installed, outFile = Path.Combine(dir, "args.txt");
         Directory.CreateDirectory(dir);
         File.Delete(outFile);
         string exe = Path.Combine(dir, "服宝智能机器人.exe");
@@ -45,6 +46,11 @@ public class LanviriaTests
         Assert.Equal("", (string)o["expand3"]);
     }
 
+    static int Starts()
+    {
+        return Stub.Posts("data.service.example/fubaodata/api/rallatix-soft/rallatix-infos").Count(p => (string)p["type"] == "start");
+    }
+
     static void Launch()
     {
         AppDomain.CurrentDomain.SetData("returned", new lanviria.Lanviria_Class().T3_rallatix("x417", "2026", "lanviria", "GL", "1", "T3", "now"));
@@ -53,10 +59,8 @@ public class LanviriaTests
     [Fact]
     public void AMissingRobotIsCopiedStartedAndReportsItsLaunch()
     {
-        string dir = Path.Combine(Directory.GetParent(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).FullName, "Rallatix");
-        if (Directory.Exists(dir)) Directory.Delete(dir, true);
-        const string Infos = "data.service.example/fubaodata/api/rallatix-soft/rallatix-infos";
-        int starts = Stub.Posts(Infos).Count(p => (string)p["type"] == "start");
+        if (Directory.Exists(Installed)) Directory.Delete(Installed, true);
+        int starts = Starts();
         var running = Process.GetProcesses().Select(p => p.Id).ToList();
 
         // T3's process: its folder, with the trailing separator a process has, is where the robot is copied from.
@@ -69,7 +73,7 @@ public class LanviriaTests
         try
         {
             // The launch message's report goes the T3 or the T6 way, as the registry names the product.
-            Func<bool> reported = () => Stub.State()["posts"].ToString().Contains("x417") && Stub.Posts(Infos).Count(p => (string)p["type"] == "start") > starts;
+            Func<bool> reported = () => Stub.State()["posts"].ToString().Contains("x417") && Starts() > starts;
             for (int i = 0; i < 600 && !reported(); i++) Thread.Sleep(100);
             Assert.True(reported());
         }
