@@ -64,9 +64,15 @@ public class DataExportTests : IDisposable
         Assert.Equal("90000000001", CommonHelper.GetOrgorUserID("demo", "demo123"));
         Assert.Equal("U0000000002", CommonHelper.GetOrgorUserID("solo", "solo123"));
         Assert.Equal("", CommonHelper.GetOrgorUserID("demo", "wrong"));
+        Stub.Merge(new { users = new[] { new { username = "li+t3@example.com", password = "pw&1", user_id = "U0000000077", org_id = "90000000077" } } });
+        Assert.Equal("90000000077", CommonHelper.GetOrgorUserID("li+t3@example.com", "pw&1"));
+        // The configured org id stands in for the login only in debug mode.
         Configure("false", "false", "12345678901");
+        Assert.Equal("", CommonHelper.GetOrgorUserID("demo", "wrong"));
+        Assert.Equal("90000000001", CommonHelper.GetOrgorUserID("demo", "demo123"));
+        Configure("true", "false", "12345678901");
         Assert.Equal("12345678901", CommonHelper.GetOrgorUserID("demo", "wrong"));
-        Configure("false", "false", "1234");
+        Configure("true", "false", "1234");
         Assert.Equal("", CommonHelper.GetOrgorUserID("demo", "wrong"));
     }
 
@@ -91,8 +97,10 @@ public class DataExportTests : IDisposable
     public void CryptoHelpersRoundTrip()
     {
         CommonHelper.CreateRSAKey();
+        var publicKey = (Org.BouncyCastle.Crypto.Parameters.RsaKeyParameters)PublicKeyFactory.CreateKey(Convert.FromBase64String(CommonHelper.g_publicKey));
+        Assert.Equal(2048, publicKey.Modulus.BitLength);
         var engine = new Pkcs1Encoding(new RsaEngine());
-        engine.Init(true, PublicKeyFactory.CreateKey(Convert.FromBase64String(CommonHelper.g_publicKey)));
+        engine.Init(true, publicKey);
         byte[] plain = Encoding.UTF8.GetBytes("aes-key-0123456789");
         byte[] cipher = engine.ProcessBlock(plain, 0, plain.Length);
         Assert.Equal(Convert.ToBase64String(plain), CommonHelper.RSADecrypt(Convert.ToBase64String(cipher)));

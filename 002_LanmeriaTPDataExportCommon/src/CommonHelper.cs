@@ -168,9 +168,10 @@ namespace Lanmeria.TP.DataExport.Common
             XmlDocument xml = new XmlDocument();
             XmlReaderSettings xmlReaderSetting = new XmlReaderSettings();
             xmlReaderSetting.IgnoreComments = true;
-            XmlReader reader = XmlReader.Create(path, xmlReaderSetting);
-            xml.Load(reader);
-            reader.Close();
+            using (XmlReader reader = XmlReader.Create(path, xmlReaderSetting))
+            {
+                xml.Load(reader);
+            }
             return xml;
         }
 
@@ -229,9 +230,10 @@ namespace Lanmeria.TP.DataExport.Common
             //写入参数
             try
             {
-                Stream stream = webReq.GetRequestStream();
-                stream.Write(data, 0, data.Length);
-                stream.Close();
+                using (Stream stream = webReq.GetRequestStream())
+                {
+                    stream.Write(data, 0, data.Length);
+                }
                 using (HttpWebResponse response = (HttpWebResponse)webReq.GetResponse())
                 {
                     strBuilder = JsonConvert.DeserializeObject<ServiceReturnObject>(new StreamReader(response.GetResponseStream(), Encoding.UTF8).ReadToEnd());
@@ -240,6 +242,7 @@ namespace Lanmeria.TP.DataExport.Common
             catch (Exception ex)
             {
                 (ex as WebException)?.Response?.Close();
+                WriteLogs(ex.Message);
                 strBuilder = null;
             }
             return strBuilder;
@@ -263,11 +266,11 @@ namespace Lanmeria.TP.DataExport.Common
         }
 
         /// <summary>
-        /// 生成512位私钥公钥用于数据加密
+        /// 生成2048位私钥公钥用于数据加密
         /// </summary>
         public static void CreateRSAKey()
         {
-            RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(512);
+            RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(2048);
             g_privateKey = rsa.ToXmlString(true);
             g_publicKey = rsa.ToXmlString(false);
             XmlDocument xml = new XmlDocument();
@@ -317,9 +320,9 @@ namespace Lanmeria.TP.DataExport.Common
         public static string Base64Decode(Encoding encodeType, string result)
         {
             string decode = string.Empty;
-            byte[] bytes = Convert.FromBase64String(result);
             try
             {
+                byte[] bytes = Convert.FromBase64String(result);
                 decode = encodeType.GetString(bytes);
             }
             catch
@@ -439,7 +442,7 @@ namespace Lanmeria.TP.DataExport.Common
             WriteLogs("GetOrgorUserID");
             try
             {
-                string url = UserLoginUrl + username + "&password=" + CommonHelper.UserMd5(password);
+                string url = UserLoginUrl + Uri.EscapeDataString(username) + "&password=" + CommonHelper.UserMd5(password);
                 HttpWebRequest webReq = (HttpWebRequest)WebRequest.Create(url);//指定要请求的url地址
                 WriteLogs(UserLoginUrl + username);
                 webReq.Method = "GET";
@@ -456,7 +459,7 @@ namespace Lanmeria.TP.DataExport.Common
                 WriteLogs(ex.Message);
             }
 
-            if (!string.IsNullOrEmpty(Debug_orgid) && Debug_orgid.Length == 11)
+            if ("true" == g_strDebugFlag && !string.IsNullOrEmpty(Debug_orgid) && Debug_orgid.Length == 11)
             {
                 result = Debug_orgid;
             }
