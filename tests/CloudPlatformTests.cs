@@ -75,6 +75,9 @@ public class CloudPlatformTests
         Assert.Contains(invited2, kit.RegCloudUsersAndJoinOrg("boss", true, invited + "," + invited2, "inv1,inv2", org.OrgId));
         Assert.Equal(mobile + " " + mobile2 + " " + invited + " " + invited2, kit.organizationUser1("1", org.OrgId, "mobile"));
         Assert.Equal("", kit.RegCloudUserAndJoinOrg("boss", true, "154" + serial, "x", "no-such-org"));
+        string named = "155" + (serial++).ToString("D8");
+        Assert.Contains(named, kit.RegCloudUserAndJoinOrg("老板", true, named, "张 三+1", org.OrgId));
+        Assert.Contains(Stub.State()["users"], u => (string)u["mobile"] == named && (string)u["name"] == "张 三+1");
 
         var empty = kit.CreateCloudOrg(owner.AccessToken, "", "");
         Assert.Equal("4000", empty.ErrCode);
@@ -159,6 +162,21 @@ public class CloudPlatformTests
         Assert.Contains("\"client_secret\":\"\"", shown);
         Assert.Contains("\"x\":\"1\"", shown);
         Assert.DoesNotContain("rallatix", shown);
+    }
+
+    [Fact]
+    public void LogsGoToTheConfiguredFolder()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "csplog-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        cspinterface.Base.Constants.Configuate(dir);
+        try
+        {
+            cspinterface.Base.LogManager.GetLogger("first.log", "t").Info("one");
+            cspinterface.Base.LogManager.GetLogger("second.log", "t").Info("two");
+            Assert.Equal(new[] { "first.log", "second.log" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(f => f).ToArray());
+        }
+        finally { cspinterface.Base.Constants.BaseFilePath = null; }
     }
 
     [Fact]

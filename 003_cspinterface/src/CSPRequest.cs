@@ -70,6 +70,7 @@ namespace cspinterface
             }
             catch (Exception err)
             {
+                (err as WebException)?.Response?.Close();
                 LoggerAdapter.Error(err.Message, err);
                 throw new Exception("请求服务器出错", err);
             }
@@ -110,18 +111,9 @@ namespace cspinterface
                 _request = WebRequest.Create(url) as HttpWebRequest;
             }
 
-            // Method must be set before SetPostData, because opening the request stream afterwards
-            // fixes the request line.
+            // Method, headers, timeout and keep-alive must all be set before SetPostData, because
+            // opening the request stream afterwards sends the request line and headers.
             _request.Method = "GET";
-
-            //如果为POST模式则多一些参数
-            if (_requestContent.RequestType == HttpRequestTypeEnum.POST)
-            {
-                _request.Method = "POST";
-                // The body is written here, before headers and timeout are set below; those later
-                // settings still apply because the response is only requested in Execute.
-                SetPostData();
-            }
 
             //设置Http头
             SetHeadData();
@@ -129,6 +121,14 @@ namespace cspinterface
             _request.Timeout = _timeOut;
             // Turning off keep-alive gives each call its own connection.
             _request.KeepAlive = false;
+
+            //如果为POST模式则多一些参数
+            if (_requestContent.RequestType == HttpRequestTypeEnum.POST)
+            {
+                _request.Method = "POST";
+                // The body is written last, once everything above is set.
+                SetPostData();
+            }
         }
 
         //仅接受有效证书  
@@ -227,9 +227,8 @@ namespace cspinterface
                 sb.Append("{");
                 foreach (KeyValuePair<string, string> kv in _requestContent.PostDataDic)
                 {
-                    // Keys and values are not JSON-escaped, so a quote or backslash in a value
-                    // yields invalid JSON.
-                    sb.Append(string.Format("\"{0}\":\"{1}\",", kv.Key, kv.Value));
+                    // Values are JSON-escaped, so a quote or backslash in a value stays inside it.
+                    sb.Append(string.Format("\"{0}\":\"{1}\",", kv.Key, HttpUtility.JavaScriptStringEncode(kv.Value)));
                 }
                 // Drops the trailing comma; the dictionary is known non-empty here, so at least
                 // one comma exists.

@@ -87,8 +87,6 @@ namespace cspinterface
 
         public CloudUserDTO GetCloudUserInfoByPasswordTimeout(string identify, string password, bool isMd5, int timeout)
         {
-            int timeoutTemp = CSPConstant.CSPTimeOut;
-            CSPConstant.CSPTimeOut = timeout;
             #region 调用云接口判断用户是否存在
 
             var cspRequestContent = new CSPRequestContent("GetCloudUserInfoByPassword");
@@ -104,7 +102,7 @@ namespace cspinterface
 
             CloudUserDTO result = new CloudUserDTO();
 
-            var cspRequest = new CSPRequest(cspRequestContent);
+            var cspRequest = new CSPRequest(cspRequestContent, timeout);
             try
             {
                 var response = cspRequest.ExecuteAndGetResponse();
@@ -143,12 +141,10 @@ namespace cspinterface
                     LoggerAdapter.Error(result.ErrCode + "==>" + result.ErrDesc);
                 }
 
-                CSPConstant.CSPTimeOut = timeoutTemp;
                 return result;
             }
             catch (Exception e)
             {
-                CSPConstant.CSPTimeOut = timeoutTemp;
                 LoggerAdapter.Error(e.Message, e);
 
                 result.IsSuccess = false;
@@ -1423,7 +1419,7 @@ namespace cspinterface
             catch (Exception ex)
             {
                 LoggerAdapter.Error(ex.Message, ex);
-                return ex.Message;
+                return "";
             }
         }
 
@@ -1575,17 +1571,18 @@ namespace cspinterface
                     }
                     sbArray.Append("},");
                 }
-                sbArray.Remove(sbArray.ToString().Length - 1, 1);
+                if (sbArray.Length > 0)
+                    sbArray.Remove(sbArray.ToString().Length - 1, 1);
 
-                string content = "appKey=" + appKey;
+                string content = "appKey=" + System.Web.HttpUtility.UrlEncode(appKey);
                 content += "&";
-                content = content + "appSecret=" + appSecret;
+                content = content + "appSecret=" + System.Web.HttpUtility.UrlEncode(appSecret);
                 content += "&";
-                content = content + "orgId=" + orgId;
+                content = content + "orgId=" + System.Web.HttpUtility.UrlEncode(orgId);
                 content += "&";
-                content = content + "originCode=" + CloudAppUtility.Decrypto(CSPConstant.OriginCode);
+                content = content + "originCode=" + System.Web.HttpUtility.UrlEncode(CloudAppUtility.Decrypto(CSPConstant.OriginCode));
                 content += "&";
-                content = content + "userInfoArrayList=[" + sbArray.ToString() + "]";
+                content = content + "userInfoArrayList=" + System.Web.HttpUtility.UrlEncode("[" + sbArray.ToString() + "]");
                 byte[] requestBytes = System.Text.Encoding.ASCII.GetBytes(content);
 
                 responseResult = string.Empty;
@@ -1647,7 +1644,7 @@ namespace cspinterface
             catch (Exception ex)
             {
                 LoggerAdapter.Error("RegCloudUserAndJoinOrg:" + ex.Message, ex);
-                return ex.Message;
+                return "";
             }
         }
 
@@ -1873,14 +1870,15 @@ namespace cspinterface
                     {
                         if (_apps == null)
                         {
-                            _apps = new List<Dictionary<string, string>>();
+                            var apps = new List<Dictionary<string, string>>();
                             Dictionary<string, string> product;
                             product = new Dictionary<string, string>();
                             product = new Dictionary<string, string>();
                             product.Add("AppId", CSPConfig.GetConfigValue(4, "AppId"));
                             product.Add("ProductId", CSPConfig.GetConfigValue(4, "ProductId"));
                             product.Add("AppType", "1");
-                            _apps.Add(product);
+                            apps.Add(product);
+                            _apps = apps;
                         }
                     }
                 }

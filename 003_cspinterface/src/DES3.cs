@@ -19,12 +19,16 @@ namespace cspinterface
 			byte[] enStrs = null;
 			try
 			{
-				TripleDESCryptoServiceProvider des = new TripleDESCryptoServiceProvider();
-				des.Key = key;
-				des.Mode = CipherMode.ECB;
-				ICryptoTransform desEncrypt = des.CreateEncryptor();
-				byte[] temp = data;
-				enStrs = desEncrypt.TransformFinalBlock(temp, 0, temp.Length);
+				using (TripleDESCryptoServiceProvider des = new TripleDESCryptoServiceProvider())
+				{
+					des.Key = key;
+					des.Mode = CipherMode.ECB;
+					using (ICryptoTransform desEncrypt = des.CreateEncryptor())
+					{
+						byte[] temp = data;
+						enStrs = desEncrypt.TransformFinalBlock(temp, 0, temp.Length);
+					}
+				}
 			}
 			catch (Exception)
 			{
@@ -45,15 +49,19 @@ namespace cspinterface
 			byte[] deStrs = null;
 			try
 			{
-				TripleDESCryptoServiceProvider des = new TripleDESCryptoServiceProvider();
-				des.Key = key;
-				des.Mode = CipherMode.ECB;
+				using (TripleDESCryptoServiceProvider des = new TripleDESCryptoServiceProvider())
+				{
+					des.Key = key;
+					des.Mode = CipherMode.ECB;
                                           
-                des.Padding = PaddingMode.PKCS7;
+					des.Padding = PaddingMode.PKCS7;
 
-				ICryptoTransform desDecrypt = des.CreateDecryptor();
-				byte[] temp = data;
-                deStrs = desDecrypt.TransformFinalBlock(temp, 0, temp.Length);
+					using (ICryptoTransform desDecrypt = des.CreateDecryptor())
+					{
+						byte[] temp = data;
+						deStrs = desDecrypt.TransformFinalBlock(temp, 0, temp.Length);
+					}
+				}
 			}
 			catch (Exception)
 			{

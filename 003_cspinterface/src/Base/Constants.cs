@@ -18,14 +18,17 @@ namespace cspinterface.Base
         }
 
         /// <summary>
-        /// 以程序集所在目录下的Log目录为基准，返回指定路径的物理路径。
+        /// 以配置的目录（未配置时为程序集所在目录下的Log目录）为基准，返回指定路径的物理路径。
         /// </summary>
         /// <param name="path"></param>
         /// <returns></returns>
         public static string getAbsolutePath(string path)
         {
-            baseFilePath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-            baseFilePath = baseFilePath.Replace("cspinterface.dll", "Log");
+            if (baseFilePath == null || baseFilePath.Length < 1)
+            {
+                baseFilePath = System.Reflection.Assembly.GetExecutingAssembly().Location;
+                baseFilePath = baseFilePath.Replace("cspinterface.dll", "Log");
+            }
             if (baseFilePath == null || baseFilePath.Length < 1)
             {
                 return path;
