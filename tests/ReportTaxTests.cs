@@ -8,6 +8,8 @@ public class ReportTaxTests
     [Fact]
     public void AnUploadIsThenSeenInTheStatusQuery()
     {
+        string serverLog = Environment.GetEnvironmentVariable("STUB_DIR") + "/server.log";
+        long logged = new System.IO.FileInfo(serverLog).Length;
         Assert.True(MCPMethod.Upload("91110000TAX0001", "demo", "demo123", "202611", "{\"vatForm4Row1Col2\":5}"));
         var status = MCPMethod.QueryMultistattus("demo", "demo123", "202611");
         Assert.Equal("已申报", status["202611"]);
@@ -15,6 +17,10 @@ public class ReportTaxTests
         Assert.Equal("91110000TAX0001", (string)filing["taxNo"]);
         Assert.Equal("U0000000001", (string)filing["user_id"]);
         Assert.Equal(5, (int)filing["data"]["vatForm4Row1Col2"]);
+        // The token call carries the password in its body: the server's request lines never show it.
+        string log = System.Text.Encoding.UTF8.GetString(System.IO.File.ReadAllBytes(serverLog).Skip((int)logged).ToArray());
+        Assert.Contains("//auth.example/internal_api/", log);
+        Assert.DoesNotContain("password=", log);
     }
 
     [Fact]

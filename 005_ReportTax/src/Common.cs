@@ -25,12 +25,14 @@ namespace ReportTax
             string registData = "";
             try
             {
-                RegistryKey baseRegKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, server);
-                RegistryKey myKey = baseRegKey.OpenSubKey(path,
-                                    RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.FullControl);
-                if (myKey != null)
+                using (RegistryKey baseRegKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, server))
+                using (RegistryKey myKey = baseRegKey.OpenSubKey(path,
+                                    RegistryKeyPermissionCheck.ReadSubTree, System.Security.AccessControl.RegistryRights.FullControl))
                 {
-                    registData = myKey.GetValue(name).ToString();
+                    if (myKey != null)
+                    {
+                        registData = myKey.GetValue(name).ToString();
+                    }
                 }
             }
             catch (Exception ex)

@@ -10,18 +10,21 @@ namespace ReportTax
     class MCPMethod
     {
 
-        static readonly string urlGetToken = "http://auth.example/internal_api/client_authentication_with_userInfo?client_id=YOUR_CLIENT_ID&client_secret=YOUR_CLIENT_SECRET&auth_username={0}&password={1}";
+        static readonly string urlGetToken = "http://auth.example/internal_api/client_authentication_with_userInfo?client_id=YOUR_CLIENT_ID&client_secret=YOUR_CLIENT_SECRET";
 
         static readonly string urlUpload = "https://mcp.example/rpt/upload?taxNo={0}&accessToken={1}&period={2}&source=T3";
 
         static readonly string urlGetStatus = "https://mcp.example/rpt/queryMultiStatus?accessToken={0}";
         static string GetToken(string userName, string passwd)
         {
-            string url = string.Format(urlGetToken, Uri.EscapeDataString(userName ?? ""), Uri.EscapeDataString(passwd ?? ""));
+            // The credentials go in the POST body, not in the URL.
+            Dictionary<string, string> credentials = new Dictionary<string, string>();
+            credentials.Add("auth_username", userName ?? "");
+            credentials.Add("password", passwd ?? "");
             string strtoken = string.Empty;
             try
             {
-                strtoken = HTTPTool.GetResponseString(url);
+                strtoken = HTTPTool.CreatePostHttpResponse(urlGetToken, credentials);
                 string regstr = ".*?\"access_token\":\"(.+?)\".*";
                 if (!Regex.IsMatch(strtoken, regstr))
                 {

@@ -54,10 +54,11 @@ def authenticate(r):
             err = app_error(r, "client_id", "client_secret")
             if err:
                 return 200, {"auth_result": "false", "errorCode": err}
-        u = find_user(r.query.get("auth_username"))
+        a = r.args()
+        u = find_user(a.get("auth_username"))
         if u is None:
             return 200, {"auth_result": "false", "errorCode": "20119"}
-        given = r.query.get("password", "")
+        given = a.get("password", "")
         if given.lower() != pwd_md5(u) and given != u.get("password"):
             return 200, {"auth_result": "false", "errorCode": "20129"}
         token = uuid.uuid4().hex

@@ -275,8 +275,11 @@ namespace ReportTax.Log
 
         public static string getAbsolutePath(string path)
         {
-            baseFilePath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-            baseFilePath = baseFilePath.Replace("ReportTax.exe", "Log");
+            if (baseFilePath == null || baseFilePath.Length < 1)
+            {
+                baseFilePath = System.Reflection.Assembly.GetExecutingAssembly().Location;
+                baseFilePath = baseFilePath.Replace("ReportTax.exe", "Log");
+            }
             if (baseFilePath == null || baseFilePath.Length < 1)//在读写xml时不在windows环境下时用
                 return path;
 
