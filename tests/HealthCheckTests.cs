@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using ObdeDor;
 using ObdeDor.SystemMedical;
 using Xunit;
@@ -69,6 +70,23 @@ public class HealthCheckTests
             Assert.Equal("无", (string)summary["sqldlkl"]);
             Assert.Equal("", (string)summary["ycjj"]);
         }
+    }
+
+    [Fact]
+    public void AProductWhoseDatabaseCannotBeListedStillEndsTheCheck()
+    {
+        string t3 = (Environment.Is64BitOperatingSystem ? @"SOFTWARE\Wow6432Node\" : @"SOFTWARE\") + @"UFSOFT\UF2000\2.0\PluginManage";
+        using (var k = Registry.LocalMachine.CreateSubKey(t3))
+            k.SetValue("PortalCaption", "畅捷通T3 标准版 10.8plus1");
+        try
+        {
+            using (var r = Robot.Start(new string[0]))
+            {
+                string[] steps = r.Read(() => RunCheck()).Split('\n');
+                Assert.Equal(new[] { "7:-1:1:无", "999:1:0:完成" }, steps.Skip(steps.Length - 2).ToArray());
+            }
+        }
+        finally { Registry.LocalMachine.DeleteSubKeyTree(t3, false); }
     }
 
     static string Tip(string text)

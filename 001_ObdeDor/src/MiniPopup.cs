@@ -163,7 +163,7 @@ namespace ObdeDor
         }
         private void timer1_Tick(object sender, EventArgs e)
         {
-            this.Dispose();
+            this.Close();
         }
 
         /// <summary>

@@ -30,7 +30,11 @@ namespace ObdeDor
             {
                 bool createdNew;
                 Run = new Mutex(true, "HumControl", out createdNew);
-                Run.ReleaseMutex();
+                // Only the instance that created the mutex owns it and may release it.
+                if (createdNew)
+                {
+                    Run.ReleaseMutex();
+                }
                 Application.EnableVisualStyles();
 
                 Application.SetCompatibleTextRenderingDefault(false);
@@ -43,7 +47,7 @@ namespace ObdeDor
                 // The database, command line and forms are all skipped.
                 if (localByName.Length > 1)
                 {
-                    SetForegroundWindow(localByName[1].MainWindowHandle);
+                    SetForegroundWindow(Array.Find(localByName, p => p.Id != thisproc.Id).MainWindowHandle);
                 }
                 else
                 {
@@ -349,8 +353,8 @@ namespace ObdeDor
 
                     }
                   
-                    // FBTOOLS is created when missing. Because the catch is empty, an earlier
-                    // failure in this try skips this step silently.
+                    // FBTOOLS is created when missing. An earlier failure in this try skips this
+                    // step; the failure goes to the event log.
                     if (sql.ExecuteReader("select count(*)  from sqlite_master where type='table' and name = 'FBTOOLS';  ", 0, 0).ToInt32() == 0)
                     {
                         sql.ExecuteNonQuery("CREATE TABLE FBTOOLS (  'id' Integer primary key,  'url' text); ");
@@ -358,9 +362,11 @@ namespace ObdeDor
                   
 
                 }
-                catch
+                catch (Exception e)
                 {
-
+                    EventLog myLog = new EventLog();
+                    myLog.Source = "服宝智能机器人";
+                    myLog.WriteEntry(e.ToString(), EventLogEntryType.Error);
                 }
 
             }
@@ -634,49 +640,49 @@ namespace ObdeDor
                 if (!Directory.Exists(dir))
                     Directory.CreateDirectory(dir);
 
-                ZipInputStream s = new ZipInputStream(File.OpenRead(file));
-                ZipEntry theEntry;
-
-                //解压文件到指定的目录
-                while ((theEntry = s.GetNextEntry()) != null)
+                using (ZipInputStream s = new ZipInputStream(File.OpenRead(file)))
                 {
-                    // The name is checked before it is used in any path. A rooted name or a ".."
-                    // segment throws, and files extracted before that entry stay on disk.
-                    CheckEntryName(theEntry.Name);
-                    //解压的目录
-                    string directoryName = Path.GetDirectoryName(theEntry.Name);
-                    //解压出来的文件名
-                    string fileName = Path.GetFileName(theEntry.Name);
-                    //创建解压目录
-                    if (directoryName != String.Empty)
-                        Directory.CreateDirectory(dir + directoryName);
+                    ZipEntry theEntry;
 
-                    //写出解压文件
-                    if (fileName != String.Empty)
+                    //解压文件到指定的目录
+                    while ((theEntry = s.GetNextEntry()) != null)
                     {
-                        //解压出来的文件的存放路径
-                        FileStream streamWriter = File.Create(dir + theEntry.Name);
+                        // The name is checked before it is used in any path. A rooted name or a ".."
+                        // segment throws, and files extracted before that entry stay on disk.
+                        CheckEntryName(theEntry.Name);
+                        //解压的目录
+                        string directoryName = Path.GetDirectoryName(theEntry.Name);
+                        //解压出来的文件名
+                        string fileName = Path.GetFileName(theEntry.Name);
+                        //创建解压目录
+                        if (directoryName != String.Empty)
+                            Directory.CreateDirectory(dir + directoryName);
 
-                        int size = 2048;
-                        byte[] data = new byte[2048];
-                        while (true)
+                        //写出解压文件
+                        if (fileName != String.Empty)
                         {
-                            size = s.Read(data, 0, data.Length);
-                            if (size > 0)
+                            //解压出来的文件的存放路径
+                            using (FileStream streamWriter = File.Create(dir + theEntry.Name))
                             {
-                                //写入文件
-                                streamWriter.Write(data, 0, size);
-                            }
-                            else
-                            {
-                                break;
+                                int size = 2048;
+                                byte[] data = new byte[2048];
+                                while (true)
+                                {
+                                    size = s.Read(data, 0, data.Length);
+                                    if (size > 0)
+                                    {
+                                        //写入文件
+                                        streamWriter.Write(data, 0, size);
+                                    }
+                                    else
+                                    {
+                                        break;
+                                    }
+                                }
                             }
                         }
-
-                        streamWriter.Close();
                     }
                 }
-                s.Close();
 
                 // Returns true on completion. Every failure is rethrown, so false is never
                 // returned.

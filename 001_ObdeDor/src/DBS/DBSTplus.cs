@@ -32,7 +32,7 @@ namespace ObdeDor.DBS
                 T.LastInstallVersion = rh.GetRegistData("TPlus_LastInstallVersion", @"\Lanmeria", "SOFTWARE");
                 T.DBserverPath = rh.GetRegistData("InstalledPath", @"\Lanmeria\TPlus" + T.lastInstallEdition + @"\" + T.LastInstallVersion + @"\DBserver", "SOFTWARE");
                 T.AppServerPath = rh.GetRegistData("InstalledPath", @"\Lanmeria\TPlus" + T.lastInstallEdition + @"\" + T.LastInstallVersion + @"\AppServer", "SOFTWARE");
-                if (!T.AppServerPath.IsNullOrEmpty() && !T.LastInstallPath.IsNullOrEmpty())
+                if (!T.AppServerPath.IsNullOrEmpty() || !T.LastInstallPath.IsNullOrEmpty())
                 {
                     string configpath = T.AppServerPath.IsNullOrEmpty() ? T.LastInstallPath + @"\Appserver\config\DataBaseConfig.xml" : T.AppServerPath + @"\config\DataBaseConfig.xml";
                     if (File.Exists(configpath))
@@ -122,15 +122,18 @@ namespace ObdeDor.DBS
             try
             {
                 JArray AccountList = JArray.Parse(database);
+                Random ran = new Random();
 
                 foreach (var item in AccountList)
                 {
                     var DBName = item["DBName"].ToString();
                     var NewDBName = item["NewDBName"].ToString();
                     string Tpluspath = InfoHelper.Restore_account_Get_information(identify, DBName, "Tplus");
-                    Random ran = new Random();
                     string cacc_num = ran.Next(1000, 9996).ToString();
-                    TPlusAccountINSERT(Tpluspath, DBName, NewDBName, cacc_num);
+                    if (!TPlusAccountINSERT(Tpluspath, DBName, NewDBName, cacc_num))
+                    {
+                        continue;
+                    }
                     Task task = new Task(() =>
                     {
                         InfoHelper.Restore_account_Set_cAcc_Num(taskId, cacc_num, DBName);
@@ -207,7 +210,7 @@ select a.cAcc_Name,a.cAcc_Num,a.DsName,a.cAcc_Path,a.Version,a.VersionNo,SizeMB 
 
             systemInfo.Version = Systeminfo.lastInstallEdition.IsNullOrEmpty() ? accLists.Where(w => w.LastLogin == accLists.Max(m => m.LastLogin)).Select(s => s.Version).FirstOrDefault() : "TPlus" + Systeminfo.lastInstallEdition;
             systemInfo.VersionNo = Systeminfo.MaxVersion.IsNullOrEmpty() ? accLists.Where(w => w.LastLogin == accLists.Max(m => m.LastLogin)).Select(s => s.VersionNo).FirstOrDefault() : Systeminfo.MaxVersion;
-            systemInfo.datapath = Systeminfo.DBserverPath.IsNullOrEmpty() ? Getdatapath(Systeminfo.instance) : Systeminfo.DBserverPath + @"\data".Replace(@"\\", @"\");
+            systemInfo.datapath = Systeminfo.DBserverPath.IsNullOrEmpty() ? Getdatapath(Systeminfo.instance) : (Systeminfo.DBserverPath + @"\data").Replace(@"\\", @"\");
             systemInfo.dbnamelist = (from s in accLists
                                      select s.cAcc_Num).Distinct().ToArray();
             //创建文件夹
@@ -262,12 +265,20 @@ select a.cAcc_Name,a.cAcc_Num,a.DsName,a.cAcc_Path,a.Version,a.VersionNo,SizeMB 
         #endregion
 
         #region 插入账套信息
-        public void TPlusAccountINSERT(string systemdata, string DBName, string NewDBName, string cacc_num)
+        /// <summary>
+        /// True when the account and its users were inserted.
+        /// </summary>
+        public bool TPlusAccountINSERT(string systemdata, string DBName, string NewDBName, string cacc_num)
         {
             try
             {
                 StringBuilder sql_merge = new StringBuilder();
-                sql_merge.Append(TPlusAccountSQL(systemdata, cacc_num, NewDBName));
+                string accountSql = TPlusAccountSQL(systemdata, cacc_num, NewDBName);
+                if (accountSql == "")
+                {
+                    return false;
+                }
+                sql_merge.Append(accountSql);
                 sql_merge.Append(" \r\n " + TPlusUserSQL(systemdata, cacc_num));
                 string sql = sql_merge.ToString();
                 SQLHelper.SqlHelper.ExecuteNonQuery(connsql, CommandType.Text, sql);
@@ -276,9 +287,9 @@ select a.cAcc_Name,a.cAcc_Num,a.DsName,a.cAcc_Path,a.Version,a.VersionNo,SizeMB 
             {
                 new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message.ToString(), EventLogEntryType.Error);
 
-                return;
+                return false;
             }
-
+            return true;
         }
 
         private string TPlusAccountSQL(string json, string cacc_num, string dsname)

@@ -52,8 +52,8 @@ namespace ObdeDor.SystemMedical
             Get_WindowsFreeSpace();
             GetSQLInfo();
             GetAutoBackupInfo();
-            // Finish is raised from inside Get_DBCC_CHECKDB. If that step throws before reporting,
-            // the completion message and the summary upload never happen.
+            // Finish is raised from inside Get_DBCC_CHECKDB, also when that step fails, so the
+            // completion message and the summary upload always follow.
             Get_DBCC_CHECKDB();
         }
         /// <summary>
@@ -262,13 +262,13 @@ namespace ObdeDor.SystemMedical
             if (systeminfo.BuildVersion < 7600) 
             {
                 // The caption is matched on substrings, both the Chinese "家庭" and the English
-                // "home". The English check is case-sensitive, so "Home" does not match it.
+                // "home" in any case, so "Home" matches it too.
                 if(systeminfo.FriendlyName.Contains("XP"))
                 {
                     schedule.level = 1;
                     schedule.level2 = 1;
                 }
-                else if(systeminfo.FriendlyName.Contains("家庭")|| systeminfo.FriendlyName.Contains("home"))
+                else if(systeminfo.FriendlyName.Contains("家庭")|| systeminfo.FriendlyName.IndexOf("home", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     schedule.level = 1;
                     schedule.level2 = 2;
@@ -279,7 +279,7 @@ namespace ObdeDor.SystemMedical
                     schedule.level2 = 1;
                 }
             }
-            else if((systeminfo.FriendlyName.Contains("家庭")|| systeminfo.FriendlyName.Contains("home")))
+            else if((systeminfo.FriendlyName.Contains("家庭")|| systeminfo.FriendlyName.IndexOf("home", StringComparison.OrdinalIgnoreCase) >= 0))
             {
                 schedule.level = 1;
                 schedule.level2 = 2;
@@ -619,21 +619,20 @@ namespace ObdeDor.SystemMedical
                     foreach (DataRow dr in ds1.Tables[0].Rows)
                     {
                         string path = System.IO.Path.GetDirectoryName(dr[0].ToString());
-                        // Paths from every row, and from every product, are appended with no
-                        // separator. This is the value later sent as databflj.
-                        systeminfo.AutoBackupPath += path;
-                        // The path here is the parent folder, not a drive root.
-                        // GetHardDiskFreeSpace therefore usually matches no drive and returns 0.
-                        systeminfo.AutoBackupPathFreeSpace = GetHardDiskFreeSpace(path);
+                        // Paths from every row, and from every product, are appended with ";"
+                        // between them. This is the value later sent as databflj.
+                        systeminfo.AutoBackupPath += (string.IsNullOrEmpty(systeminfo.AutoBackupPath) ? "" : ";") + path;
+                        // The free space is that of the drive the path lies on (its root).
+                        systeminfo.AutoBackupPathFreeSpace = GetHardDiskFreeSpace(System.IO.Path.GetPathRoot(path));
                         string AutoBackupPathFreeSpaceB = GetFileSize(systeminfo.AutoBackupPathFreeSpace);
                         systeminfo.AutoBackupPathFreeSpaceB += AutoBackupPathFreeSpaceB;
-                        // The grade uses the system drive's free space, not this path's. It
-                        // applies the same 10 GiB and 20 GiB bounds as Get_WindowsFreeSpace.
-                        if (systeminfo.WindowsFreeSpace < (long)(10 * Math.Pow(1024, 3)))
+                        // The grade uses this drive's free space, with the same 10 GiB and 20 GiB
+                        // bounds as Get_WindowsFreeSpace.
+                        if (systeminfo.AutoBackupPathFreeSpace < (long)(10 * Math.Pow(1024, 3)))
                         {
                             s2.level = 1;
                         }
-                        else if (systeminfo.WindowsFreeSpace >= (long)(10 * Math.Pow(1024, 3)) && systeminfo.WindowsFreeSpace < (long)(20 * Math.Pow(1024, 3)))
+                        else if (systeminfo.AutoBackupPathFreeSpace >= (long)(10 * Math.Pow(1024, 3)) && systeminfo.AutoBackupPathFreeSpace < (long)(20 * Math.Pow(1024, 3)))
                         {
                             s2.level = 3;
                         }
@@ -721,15 +720,15 @@ FROM          " + uftsystem + @"..EAP_BackupPlan INNER JOIN
                     foreach (DataRow dr in ds1.Tables[0].Rows)
                     {
                         string path = System.IO.Path.GetDirectoryName(dr[0].ToString());
-                        systeminfo.AutoBackupPath += path;
-                        systeminfo.AutoBackupPathFreeSpace = GetHardDiskFreeSpace(path);
+                        systeminfo.AutoBackupPath += (string.IsNullOrEmpty(systeminfo.AutoBackupPath) ? "" : ";") + path;
+                        systeminfo.AutoBackupPathFreeSpace = GetHardDiskFreeSpace(System.IO.Path.GetPathRoot(path));
                         string AutoBackupPathFreeSpaceB = GetFileSize(systeminfo.AutoBackupPathFreeSpace);
                         systeminfo.AutoBackupPathFreeSpaceB += AutoBackupPathFreeSpaceB;
-                        if (systeminfo.WindowsFreeSpace < (long)(10 * Math.Pow(1024, 3)))
+                        if (systeminfo.AutoBackupPathFreeSpace < (long)(10 * Math.Pow(1024, 3)))
                         {
                             s2.level = 1;
                         }
-                        else if (systeminfo.WindowsFreeSpace >= (long)(10 * Math.Pow(1024, 3)) && systeminfo.WindowsFreeSpace < (long)(20 * Math.Pow(1024, 3)))
+                        else if (systeminfo.AutoBackupPathFreeSpace >= (long)(10 * Math.Pow(1024, 3)) && systeminfo.AutoBackupPathFreeSpace < (long)(20 * Math.Pow(1024, 3)))
                         {
                             s2.level = 3;
                         }
@@ -850,6 +849,12 @@ WHERE     (UFSystem.dbo.UA_BackupPlan.cPlanType = 1  and nstate=0))b on a.sub_cA
             }
             catch (Exception e)
             {
+                // The databases could not be listed: the step is reported as not done, and the
+                // check still finishes.
+                schedule.level = -1;
+                schedule.infor = "无";
+                medicalmsg?.Invoke(schedule);
+                Finish();
             }
          
         }
@@ -878,7 +883,7 @@ WHERE     (UFSystem.dbo.UA_BackupPlan.cPlanType = 1  and nstate=0))b on a.sub_cA
                     {
                         // Errors that mention Ap_Vouchs or Ar_BadPara get special handling. Their
                         // lines, and "消息 2508" lines, are removed, and more than two lines
-                        // remaining counts as passing. Any other error counts as damage.
+                        // remaining counts as damage. Any other error counts as damage too.
                         if (ex.ToString().Contains("Ap_Vouchs") || ex.ToString().Contains("Ar_BadPara"))
                         {
                             List<string> s = new List<string>(ex.Message.Split('\r'));
@@ -894,11 +899,11 @@ WHERE     (UFSystem.dbo.UA_BackupPlan.cPlanType = 1  and nstate=0))b on a.sub_cA
                             }
                             if (s.Count > 2)
                             {
-                                I.Add(true);
+                                I.Add(false);
                             }
                             else
                             {
-                                I.Add(false);
+                                I.Add(true);
                             }
                         }
                         else
@@ -955,9 +960,9 @@ WHERE     (UFSystem.dbo.UA_BackupPlan.cPlanType = 1  and nstate=0))b on a.sub_cA
                     fwqname = GetComputerName(),
                     cpazp = Info.Count>0? Info[0].ProductPath : "",
                     carea = systeminfo.WindowsFreeSpaceB,
-                    azparea = Info.Count > 0 ? GetFileSize(GetHardDiskFreeSpace(System.IO.Path.GetDirectoryName(Info[0].ProductPath))) : "",
+                    azparea = Info.Count > 0 ? GetFileSize(GetHardDiskFreeSpace(System.IO.Path.GetPathRoot(Info[0].ProductPath))) : "",
                     sqlbb = systeminfo.SQLVersionName,
-                    sqldlkl = systeminfo.SQLPassWord ? "有" : "无",
+                    sqldlkl = systeminfo.SQLPassWord || !IsSQL() ? "无" : "有",
                     databflj = systeminfo.AutoBackupPath,
                     ycjj = PopupText == null ? "" : "1",
                     rytd = PopupTitle ?? "",
