@@ -37,8 +37,8 @@ namespace lanviria
                     // starting a second copy.
                     if (p.ProcessName == "服宝智能机器人")
                     {
-                        // A failed connect is swallowed in Start, so if the running program is not
-                        // listening on 5421, ClientSendMsg throws out of this COM call.
+                        // A failed connect is swallowed in Start, and ClientSendMsg then sends
+                        // nothing, so the COM call still returns.
                         Start();
                         // The message is sent as raw UTF-8 with no length prefix or terminator.
                         // The receiver must treat one read as one message.
@@ -164,6 +164,8 @@ namespace lanviria
         // 启动时对接 即双方交互信息
         private void Start()
         {
+            // The socket of an earlier call is closed, which also ends its reader thread.
+            clientSocket?.Close();
             clientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             IPAddress ip = IPAddress.Parse("127.0.0.1");
             IPEndPoint point = new IPEndPoint(ip, 5421);
@@ -210,10 +212,13 @@ namespace lanviria
         private void ClientSendMsg(string msg)
         {
             byte[] buff = Encoding.UTF8.GetBytes(msg);
-            clientSocket.Send(buff);
+            if (clientSocket.Connected)
+            {
+                clientSocket.Send(buff);
+            }
         }
         /// <summary>
-        /// These fields are replaced on each Start call, and an earlier socket is never closed.
+        /// These fields are replaced on each Start call, after the earlier socket is closed.
         /// </summary>
         private Socket clientSocket = null;
         private Thread threadServer = null;
