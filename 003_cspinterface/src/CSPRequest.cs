@@ -52,9 +52,18 @@ namespace cspinterface
         public string Execute()
         {
             CreateHttpRequest();
-            using (HttpWebResponse response = _request.GetResponse() as HttpWebResponse)
+            try
             {
-                return GetResponseContent(response);
+                using (HttpWebResponse response = _request.GetResponse() as HttpWebResponse)
+                {
+                    return GetResponseContent(response);
+                }
+            }
+            catch (WebException err)
+            {
+                // An error status's response is closed before the exception goes on.
+                err.Response?.Close();
+                throw;
             }
         }
 
@@ -70,7 +79,6 @@ namespace cspinterface
             }
             catch (Exception err)
             {
-                (err as WebException)?.Response?.Close();
                 LoggerAdapter.Error(err.Message, err);
                 throw new Exception("请求服务器出错", err);
             }

@@ -1643,6 +1643,7 @@ namespace cspinterface
             }
             catch (Exception ex)
             {
+                (ex as WebException)?.Response?.Close();
                 LoggerAdapter.Error("RegCloudUserAndJoinOrg:" + ex.Message, ex);
                 return "";
             }
