@@ -56,7 +56,7 @@ namespace lanviria
             {
                 // The copy runs only when the exe is missing, so an install that is present but
                 // incomplete never gets its other files refreshed here.
-                Update2();
+                CopyRobotFiles();
                 ProcessStartInfo psi = new ProcessStartInfo();
                 psi.FileName = strUpPath.Replace('\\', Path.DirectorySeparatorChar);
                 psi.Arguments = "-T3msg " + QuoteArgument(s_arg);
@@ -65,7 +65,7 @@ namespace lanviria
             }
             return 0;
         }
-        private void Update2()
+        private void CopyRobotFiles()
         {
             List<string> list = new List<string>();
             list.Add(@"CFLite.dll");
@@ -120,14 +120,14 @@ namespace lanviria
             }
             // The source files are taken from the folder this component loads from, while the
             // destination is a sibling "Rallatix" folder under the parent directory.
-            string xcURI = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;//当前目录;
+            string currentDir = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;//当前目录;
             foreach (string s in list)
             {
-                string source = xcURI + @s;
+                string source = currentDir + s;
                 string dest = dir + "\\" + s;
                 // A file that is missing at the source is skipped quietly, and copy errors are
                 // swallowed, so the launch afterwards may fail if the exe itself did not copy.
-                Copy2(source, dest);
+                CopyFile(source, dest);
             }
         }//更新Fubao
         /// <summary>
@@ -135,7 +135,7 @@ namespace lanviria
         /// </summary>
         /// <param name="sourceFile">源文件</param>
         /// <param name="destinationFile">目标文件</param>
-        private void Copy2(string sourceFile, string destinationFile)
+        private void CopyFile(string sourceFile, string destinationFile)
         {
             try
             {
@@ -157,8 +157,8 @@ namespace lanviria
         {
             // ApplicationBase ends with a separator. It is trimmed so that GetParent returns the
             // real parent and not the same folder.
-            string ss = AppDomain.CurrentDomain.SetupInformation.ApplicationBase.TrimEnd(Path.DirectorySeparatorChar);
-            string up = Directory.GetParent(ss).FullName;
+            string baseDir = AppDomain.CurrentDomain.SetupInformation.ApplicationBase.TrimEnd(Path.DirectorySeparatorChar);
+            string up = Directory.GetParent(baseDir).FullName;
             return up;
         }
         // 启动时对接 即双方交互信息
@@ -190,21 +190,21 @@ namespace lanviria
                 // A fresh 1 MB buffer is allocated for every receive. The decoded text is not
                 // used.
                 byte[] buff = new byte[1024 * 1024];
-                int data2 = 0;
+                int length = 0;
                 try
                 {
-                    data2 = clientSocket.Receive(buff);
+                    length = clientSocket.Receive(buff);
                 }
                 catch
                 {
                     //这样server端是异常情况退出， 客户端直接退出
                     return;
                 }
-                if (data2 == 0)
+                if (length == 0)
                 {
                     return;
                 }
-                string msg = Encoding.UTF8.GetString(buff, 0, data2);
+                string msg = Encoding.UTF8.GetString(buff, 0, length);
 
             }
         }
