@@ -218,14 +218,12 @@ namespace Lanmeria.TP.DataExport.Common
             {
                 return null;
             }
-            ServiceReturnObject strBuilder = null;//存储http返回的字符串
+            ServiceReturnObject result = null;//存储http返回的对象
             HttpWebRequest webReq = (HttpWebRequest)WebRequest.Create(strURL);
             webReq.Method = "POST";
             webReq.ContentType = "application/json";
             //添加参数
-            string PostData = jsonParas;
-            
-            byte[] data = System.Text.Encoding.UTF8.GetBytes(PostData);
+            byte[] data = System.Text.Encoding.UTF8.GetBytes(jsonParas);
             webReq.ContentLength = data.Length;
             //写入参数
             try
@@ -236,16 +234,16 @@ namespace Lanmeria.TP.DataExport.Common
                 }
                 using (HttpWebResponse response = (HttpWebResponse)webReq.GetResponse())
                 {
-                    strBuilder = JsonConvert.DeserializeObject<ServiceReturnObject>(new StreamReader(response.GetResponseStream(), Encoding.UTF8).ReadToEnd());
+                    result = JsonConvert.DeserializeObject<ServiceReturnObject>(new StreamReader(response.GetResponseStream(), Encoding.UTF8).ReadToEnd());
                 }
             }
             catch (Exception ex)
             {
                 (ex as WebException)?.Response?.Close();
                 WriteLogs(ex.Message);
-                strBuilder = null;
+                result = null;
             }
-            return strBuilder;
+            return result;
         }
         /// <summary>
         /// 服务验证的password进行Md5加密
@@ -254,10 +252,9 @@ namespace Lanmeria.TP.DataExport.Common
         /// <returns></returns>
         public static string UserMd5(string str)
         {
-            string cl = str;
             string pwd = "";
             MD5 md5 = MD5.Create();
-            byte[] s = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(cl));
+            byte[] s = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(str));
             for (int i = 0; i < s.Length; i++)
             {
                 pwd = pwd + s[i].ToString("x2");
@@ -342,17 +339,17 @@ namespace Lanmeria.TP.DataExport.Common
         {
             try
             {
-                string manAdr = string.Empty;
+                string macAddress = string.Empty;
                 ManagementClass mc = new ManagementClass("Win32_NetworkAdapterConfiguration");
                 ManagementObjectCollection moc = mc.GetInstances();
                 foreach (ManagementObject mo in moc)
                 {
                     if ((bool)mo["IPEnabled"] == true)
                     {
-                        manAdr = mo["MacAddress"].ToString();
+                        macAddress = mo["MacAddress"].ToString();
                     }
                 }
-                return manAdr;
+                return macAddress;
             }
             catch
             {
@@ -372,7 +369,7 @@ namespace Lanmeria.TP.DataExport.Common
                 ManagementClass mc = new ManagementClass("Win32_DiskDrive");
                 foreach (ManagementObject mo in mc.GetInstances())
                 {
-                    HardDiskID = ((ManagementObject)mo).Properties["Model"].Value.ToString();
+                    HardDiskID = mo.Properties["Model"].Value.ToString();
                 }
                 return HardDiskID;
             }
@@ -394,7 +391,7 @@ namespace Lanmeria.TP.DataExport.Common
                 ManagementClass mc = new ManagementClass("Win32_Processor");
                 foreach (ManagementObject mo in mc.GetInstances())
                 {
-                    cpuInfo = ((ManagementObject)mo).Properties["ProcessorId"].Value.ToString();
+                    cpuInfo = mo.Properties["ProcessorId"].Value.ToString();
                 }
                 return cpuInfo;
             }
@@ -417,7 +414,7 @@ namespace Lanmeria.TP.DataExport.Common
                 String strMotherBoardID = null;
                 foreach (ManagementObject mo in moc)
                 {
-                    strMotherBoardID = ((ManagementObject)mo).Properties["SerialNumber"].Value.ToString();
+                    strMotherBoardID = mo.Properties["SerialNumber"].Value.ToString();
                     break;
                 }
                 return strMotherBoardID;
@@ -447,11 +444,11 @@ namespace Lanmeria.TP.DataExport.Common
                 WriteLogs(UserLoginUrl + username);
                 webReq.Method = "GET";
                 webReq.UserAgent = DefaultUserAgent;
-                string kk;
+                string responseText;
                 using (WebResponse response = webReq.GetResponse())
-                    kk = new StreamReader(response.GetResponseStream(), Encoding.UTF8).ReadToEnd();
-                WriteLogs(kk);
-                RootObject obj = JsonConvert.DeserializeObject<RootObject>(kk);
+                    responseText = new StreamReader(response.GetResponseStream(), Encoding.UTF8).ReadToEnd();
+                WriteLogs(responseText);
+                RootObject obj = JsonConvert.DeserializeObject<RootObject>(responseText);
                 result = string.IsNullOrEmpty(obj.data.org_id) ? obj.data.user_id : obj.data.org_id;
             }
             catch (Exception ex)
