@@ -30,7 +30,7 @@ public class CloudPlatformTests
     {
         var (mobile, login) = NewUser();
         Assert.StartsWith("U", login.UserID);
-        Assert.Equal(login.UserID, kit.GetCloudUserInfoByPasswordTimeout(mobile, CloudAppUtility.GettMD5("pw-" + mobile).ToLower(), true, 5000).UserID);
+        Assert.Equal(login.UserID, kit.GetCloudUserInfoByPasswordTimeout(mobile, CloudAppUtility.GetMD5("pw-" + mobile).ToLower(), true, 5000).UserID);
         Assert.Equal(30000, CSPConstant.CSPTimeOut);
         var found = kit.findUserByIdentify(mobile);
         Assert.Equal("1", found.RetResult);

@@ -26,7 +26,7 @@ namespace cspinterface
             cspRequestContent.UrlDataDic.Add("auth_username", identify);
             cspRequestContent.UrlDataDic.Add("needOrgLists", "0");
             cspRequestContent.UrlDataDic.Add("endpoint_id", DateTime.Now.ToString("yyyyMMddHHmmss"));
-            cspRequestContent.UrlDataDic.Add("password", isMd5 ? password : CloudAppUtility.GettMD5(password).ToLower());
+            cspRequestContent.UrlDataDic.Add("password", isMd5 ? password : CloudAppUtility.GetMD5(password).ToLower());
 
             CloudUserDTO result = new CloudUserDTO();
 
@@ -98,7 +98,7 @@ namespace cspinterface
             cspRequestContent.UrlDataDic.Add("auth_username", identify);
             cspRequestContent.UrlDataDic.Add("needOrgLists", "0");
             cspRequestContent.UrlDataDic.Add("endpoint_id", DateTime.Now.ToString("yyyyMMddHHmmss"));
-            cspRequestContent.UrlDataDic.Add("password", isMd5 ? password : CloudAppUtility.GettMD5(password).ToLower());
+            cspRequestContent.UrlDataDic.Add("password", isMd5 ? password : CloudAppUtility.GetMD5(password).ToLower());
 
             CloudUserDTO result = new CloudUserDTO();
 
@@ -318,7 +318,7 @@ namespace cspinterface
             }
 
             cspRequestContent.UrlDataDic.Add("appKey", string.Empty);
-            cspRequestContent.PostDataDic.Add("password", CloudAppUtility.GettMD5(password).ToLower());
+            cspRequestContent.PostDataDic.Add("password", CloudAppUtility.GetMD5(password).ToLower());
             cspRequestContent.PostDataDic.Add("name", userName);
             cspRequestContent.PostDataDic.Add("passwordLevel", "2");
             cspRequestContent.PostDataDic.Add("originCode", string.Empty);
@@ -1715,7 +1715,7 @@ namespace cspinterface
         {
             challengeCodeSrc = RandomBuilder.BuilderRandomBytes(24);//Challenge key
             //使用RSA公钥在客户端对Challenge key进行加密得到Challenge code
-            byte[] rsaValueByte = RSA.EncryptByPublicKey(challengeCodeSrc, Convert.FromBase64String(CSPConstant.RSA_M), Convert.FromBase64String("AQAB"));
+            byte[] rsaValueByte = RSA.EncryptByPublicKey(challengeCodeSrc, Convert.FromBase64String(CSPConstant.RSA_M), Convert.FromBase64String(Consts.RSA_E));
 
             challengeCodeValue = Convert.ToBase64String(rsaValueByte);
         }
@@ -1732,8 +1732,8 @@ namespace cspinterface
 
             BuildChallengeCode(out guidChallengeCode, out guidChallengeCodeEncription);
 
-            byte[] rsaValueByte = DES3.Encrypt(Encoding.UTF8.GetBytes(info), guidChallengeCode);
-            string des3 = Convert.ToBase64String(rsaValueByte);
+            byte[] desValueByte = DES3.Encrypt(Encoding.UTF8.GetBytes(info), guidChallengeCode);
+            string des3 = Convert.ToBase64String(desValueByte);
 
             LoggerAdapter.Info(string.Format("http://i.lanmeria.com/store/index.html?productId={0}&orgId={1}&agentCode={2}&uid={3}&challengeCode={4}", productId, orgId, agentCode, System.Web.HttpUtility.UrlEncode(des3), System.Web.HttpUtility.UrlEncode(guidChallengeCodeEncription)));
             return string.Format("http://i.lanmeria.com/store/index.html?productId={0}&orgId={1}&agentCode={2}&uid={3}&challengeCode={4}", productId, orgId, agentCode, System.Web.HttpUtility.UrlEncode(des3), System.Web.HttpUtility.UrlEncode(guidChallengeCodeEncription));

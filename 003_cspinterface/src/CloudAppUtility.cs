@@ -32,7 +32,7 @@ namespace cspinterface
             return new Hashtable((IDictionary)new JavaScriptSerializer().DeserializeObject(json));
         }
 
-        public static string GettMD5(string str)
+        public static string GetMD5(string str)
         {
             return CommonHelper.UserMd5(str);
         }

@@ -16,7 +16,7 @@ namespace cspinterface
         /// <returns></returns>
         public static byte[] Encrypt(byte[] data, byte[] key)
 		{
-			byte[] enStrs = null;
+			byte[] encrypted = null;
 			try
 			{
 				using (TripleDESCryptoServiceProvider des = new TripleDESCryptoServiceProvider())
@@ -25,8 +25,7 @@ namespace cspinterface
 					des.Mode = CipherMode.ECB;
 					using (ICryptoTransform desEncrypt = des.CreateEncryptor())
 					{
-						byte[] temp = data;
-						enStrs = desEncrypt.TransformFinalBlock(temp, 0, temp.Length);
+						encrypted = desEncrypt.TransformFinalBlock(data, 0, data.Length);
 					}
 				}
 			}
@@ -35,7 +34,7 @@ namespace cspinterface
                 throw new BusinessException("01001", "3DES加密异常", "", "");
 			}
 
-			return enStrs;
+			return encrypted;
 		}
 
         /// <summary>
@@ -46,7 +45,7 @@ namespace cspinterface
         /// <returns></returns>
         public static byte[] Decrypt(byte[] data, byte[] key)
 		{
-			byte[] deStrs = null;
+			byte[] decrypted = null;
 			try
 			{
 				using (TripleDESCryptoServiceProvider des = new TripleDESCryptoServiceProvider())
@@ -58,8 +57,7 @@ namespace cspinterface
 
 					using (ICryptoTransform desDecrypt = des.CreateDecryptor())
 					{
-						byte[] temp = data;
-						deStrs = desDecrypt.TransformFinalBlock(temp, 0, temp.Length);
+						decrypted = desDecrypt.TransformFinalBlock(data, 0, data.Length);
 					}
 				}
 			}
@@ -68,7 +66,7 @@ namespace cspinterface
                 throw new BusinessException("1002", "3DES解密异常", "", "");
 			}
 
-			return deStrs;
+			return decrypted;
 		}
 	}
 }

@@ -23,19 +23,19 @@ namespace cspinterface
             _callback = callback;
             Random rd = new Random();
             //第一次间隔5-60分钟
-            int s = rd.Next(5, 60) * 60 * 1000;
-            _timer = new Timer(TimerCallback, null, s, s);
+            int firstPeriod = rd.Next(5, 60) * 60 * 1000;
+            _timer = new Timer(TimerCallback, null, firstPeriod, firstPeriod);
         }
 
         private long GetRandomPeriod()
         {
-            DateTime strDate = DateTime.Now.AddDays(1);
-            strDate = new DateTime(strDate.Year, strDate.Month, strDate.Day);
-            DateTime timeSpan = DateTime.FromBinary(strDate.Ticks - DateTime.Now.Ticks);
-            int seconds = timeSpan.Hour * 60 * 60 * 1000 + timeSpan.Minute * 60 * 1000 + timeSpan.Second * 1000 + timeSpan.Millisecond;
+            DateTime tomorrow = DateTime.Now.AddDays(1);
+            tomorrow = new DateTime(tomorrow.Year, tomorrow.Month, tomorrow.Day);
+            DateTime untilTomorrow = DateTime.FromBinary(tomorrow.Ticks - DateTime.Now.Ticks);
+            int milliseconds = untilTomorrow.Hour * 60 * 60 * 1000 + untilTomorrow.Minute * 60 * 1000 + untilTomorrow.Second * 1000 + untilTomorrow.Millisecond;
             //加入随机的时间分布数,随机，最大24小时，60分钟
-            seconds += new Random().Next(24) * 60 * 60 * 1000 + new Random().Next(60) * 60 * 1000;
-            return seconds;
+            milliseconds += new Random().Next(24) * 60 * 60 * 1000 + new Random().Next(60) * 60 * 1000;
+            return milliseconds;
         }
 
 
@@ -50,15 +50,15 @@ namespace cspinterface
                 if (!_callback.Invoke())
                 {                    
                     //如果更新有异常，在后续每间隔一小时请求一次
-                    long totalS = 1 * 60 * 60 * 1000;
-                    _timer.Change(totalS, totalS);
+                    long period = 1 * 60 * 60 * 1000;
+                    _timer.Change(period, period);
                 }
                 else
                 {
                     #region 获取下一天的秒数
 
-                    long totalS = GetRandomPeriod();
-                    _timer.Change(totalS, totalS);
+                    long period = GetRandomPeriod();
+                    _timer.Change(period, period);
 
                     #endregion
                 }

@@ -195,9 +195,9 @@ namespace cspinterface.Base {
         /// 创建业务异常
         /// </summary>
         /// <param name="errorCode">错误码</param>
-        /// <param name="message">பคϢ</param>
-        /// <param name="detailMessage">ϸϢ</param>
-        /// <param name="e">ڲ쳣</param>
+        /// <param name="message">消息</param>
+        /// <param name="detailMessage">详细信息</param>
+        /// <param name="e">内部异常</param>
         public BusinessException(string errorCode, string message, string detailMessage, Exception e)
             : base(message, e) {
             ErrorCode = errorCode;
@@ -209,7 +209,7 @@ namespace cspinterface.Base {
         /// 创建业务异常
         /// </summary>
         /// <param name="errorCode">错误码</param>
-        /// <param name="detailMessage">ϸϢ</param>
+        /// <param name="detailMessage">详细信息</param>
         /// <param name="operatingValue">错误属性名值</param>
         /// <param name="userFieldName">用户字段名</param>
         public BusinessException(string errorCode, string detailMessage, string operatingValue, string userFieldName) {
@@ -225,8 +225,8 @@ namespace cspinterface.Base {
         /// <summary>
         /// 创建业务异常
         /// </summary>
-        /// <param name="message">பคϢ</param>
-        /// <param name="e">ڲ쳣</param>
+        /// <param name="message">消息</param>
+        /// <param name="e">内部异常</param>
         public BusinessException(string message, Exception e)
             : base(message, e) {
         }
@@ -246,9 +246,9 @@ namespace cspinterface.Base {
         /// 创建业务异常
         /// </summary>
         /// <param name="errorCode">错误码</param>
-        /// <param name="message">பคϢ</param>
-        /// <param name="detailMessage">ϸϢ</param>
-        /// <param name="e">ڲ쳣</param>
+        /// <param name="message">消息</param>
+        /// <param name="detailMessage">详细信息</param>
+        /// <param name="e">内部异常</param>
         /// <param name="userFieldName">用户字段名</param>
         /// <param name="operatingValue">当前查询项目</param>
         public BusinessException(string errorCode, string message, string detailMessage, Exception e, string userFieldName, string operatingValue)

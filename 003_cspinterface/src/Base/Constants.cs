@@ -476,10 +476,10 @@ namespace cspinterface.Base
             }
             else
             {
-                System.Web.HttpContext context4 = System.Runtime.Remoting.Messaging.CallContext.GetData("Current") as System.Web.HttpContext;
-                if (context4 != null)
+                System.Web.HttpContext context = System.Runtime.Remoting.Messaging.CallContext.GetData("Current") as System.Web.HttpContext;
+                if (context != null)
                 {
-                    iPort = context4.Request.Url.Port;
+                    iPort = context.Request.Url.Port;
                 }
             }
 
@@ -500,10 +500,10 @@ namespace cspinterface.Base
             }
             else
             {
-                System.Web.HttpContext context4 = System.Runtime.Remoting.Messaging.CallContext.GetData("Current") as System.Web.HttpContext;
-                if (context4 != null)
+                System.Web.HttpContext context = System.Runtime.Remoting.Messaging.CallContext.GetData("Current") as System.Web.HttpContext;
+                if (context != null)
                 {
-                    ipath = context4.Request.ApplicationPath;
+                    ipath = context.Request.ApplicationPath;
                 }
             }
 
