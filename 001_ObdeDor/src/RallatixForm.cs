@@ -25,7 +25,7 @@ namespace ObdeDor
             Browser.LoadUrl(url);
             SocketServer server = new SocketServer();
             server.T3msginput += T3msginput;
-            server.Star();
+            server.Start();
             if (rallatixMain.t3_msg.Count > 0)
             {
                 Report(rallatixMain.t3_msg);
@@ -72,7 +72,7 @@ namespace ObdeDor
         /// <summary>
         /// 删除文件或文件夹
         /// </summary>
-        public static void DelectDir(string path)
+        public static void DeleteDir(string path)
         {
             if (Directory.Exists(path))
             {

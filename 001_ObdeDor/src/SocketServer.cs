@@ -24,11 +24,11 @@ namespace ObdeDor
             }
         }
 
-        public void Star()
+        public void Start()
         {
-            this.socketWatch = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
-            System.Net.IPEndPoint iPEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Parse("127.0.0.1"), 5421);
-            System.Net.Sockets.Socket socket = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
+            this.socketWatch = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            IPEndPoint iPEndPoint = new IPEndPoint(IPAddress.Parse("127.0.0.1"), 5421);
+            Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             socket.Bind(iPEndPoint);
             socket.Listen(20);
             socket.BeginAccept(new AsyncCallback(this.AcceptCallBack), socket);
@@ -36,30 +36,30 @@ namespace ObdeDor
 
         private void AcceptCallBack(IAsyncResult ar)
         {
-            System.Net.Sockets.Socket socket = ar.AsyncState as System.Net.Sockets.Socket;
-            System.Net.Sockets.Socket socket2 = socket.EndAccept(ar);
-            byte[] array = new byte[1048576];//缓存区大小
+            Socket socket = ar.AsyncState as Socket;
+            Socket client = socket.EndAccept(ar);
+            byte[] buffer = new byte[1048576];//缓存区大小
 
-            int num = socket2.Receive(array);
-            string @string = System.Text.Encoding.UTF8.GetString(array, 0, num);
-            if (!string.IsNullOrEmpty(@string))
+            int length = client.Receive(buffer);
+            string message = Encoding.UTF8.GetString(buffer, 0, length);
+            if (!string.IsNullOrEmpty(message))
             {
                 // A message that is not JSON or lacks a key is dropped; the server goes on listening.
                 try
                 {
-                    this.Json_msg(@string);
+                    this.Json_msg(message);
                 }
                 catch (Exception)
                 {
                 }
             }
-            System.Threading.Thread.Sleep(2);
+            Thread.Sleep(2);
             socket.BeginAccept(new AsyncCallback(this.AcceptCallBack), socket);
         }
 
         private Dictionary<string, string> t3msg = new Dictionary<string, string>();
 
-        public System.Collections.Generic.Dictionary<string, string> T3msg
+        public Dictionary<string, string> T3msg
         {
             get
             {
@@ -78,9 +78,9 @@ namespace ObdeDor
             {
                 return;
             }
-            Newtonsoft.Json.Linq.JObject obj = Newtonsoft.Json.Linq.JObject.Parse(msg);
-            string text = obj["msgsource"].ToString();
-            if (text == "T3msg")
+            JObject obj = JObject.Parse(msg);
+            string msgsource = obj["msgsource"].ToString();
+            if (msgsource == "T3msg")
             {
                 rallatixMain.product = "T3";
                 if (msg.Contains("expand1"))
@@ -114,7 +114,7 @@ namespace ObdeDor
             }
             else
             {
-                if (text == "T6msg")
+                if (msgsource == "T6msg")
                 {
                     rallatixMain.product = "T6";
                     if (msg.Contains("expand1"))
