@@ -125,10 +125,8 @@ LEFT JOIN
 ORDER BY  a.cAcc_Id";
 
 
-                DataSet ds = new DataSet();
-                DataSet Dt = SQLHelper.SqlHelper.ExecuteDataset(connsql, CommandType.Text, sql);
-                DataTable dt = new DataTable();
-                dt = Dt.Tables[0].Copy();
+                DataSet ds = SQLHelper.SqlHelper.ExecuteDataset(connsql, CommandType.Text, sql);
+                DataTable dt = ds.Tables[0].Copy();
                 foreach (DataRow item in dt.Rows)
                 {
                     var cAcc_Id = item["cAcc_Id"].ToString();
@@ -139,11 +137,11 @@ ORDER BY  a.cAcc_Id";
                     // re-adding the entry moves it to the end of the list.
                     if (acclist.Where(w => w.cAcc_Num == cAcc_Id).Select(s => s.cAcc_Num).Any())
                     {
-                        var item2 = acclist.Where(w => w.cAcc_Num == cAcc_Id).FirstOrDefault();
-                        acclist.Remove(item2);
-                        item2.DsName += "," + item["dbname"].ToString();
-                        item2.totalsize += item["totalsize"].ToString().ToFloat();
-                        acclist.Add(item2);
+                        var existing = acclist.Where(w => w.cAcc_Num == cAcc_Id).FirstOrDefault();
+                        acclist.Remove(existing);
+                        existing.DsName += "," + item["dbname"].ToString();
+                        existing.totalsize += item["totalsize"].ToString().ToFloat();
+                        acclist.Add(existing);
                     }
                     else
                     {
@@ -167,7 +165,7 @@ ORDER BY  a.cAcc_Id";
                 // exception, which may be an empty list.
                 EventLog myEventLog = new EventLog();//初始化日志
                 myEventLog.Source = "sydenia";
-                myEventLog.WriteEntry(e.Message.ToString(), EventLogEntryType.Error);
+                myEventLog.WriteEntry(e.Message, EventLogEntryType.Error);
             }
 
             return acclist;
@@ -183,15 +181,14 @@ ORDER BY  a.cAcc_Id";
                 // cAcc_Id is a comma-separated list of account ids, and each one is queried on its
                 // own. Name takes the form "[id]name", and dbname is one row per year of that
                 // account.
-                string[] cAcc_Data_Num = cAcc_Id.Split(',');
+                string[] accountIds = cAcc_Id.Split(',');
                 List<dbs_dbcclist> Dbcclist = new List<dbs_dbcclist>();
-                foreach (var item in cAcc_Data_Num)
+                foreach (var item in accountIds)
                 {
                     var sql3 = @"select '['+sub.cAcc_Id+']'+acc.cAcc_Name as Name,'UFDATA_'+ CAST(sub.cAcc_Id as varchar)+'_'+CAST(sub.iYear as varchar) as dbname 
 from UFSystem..UA_Account as acc left join UFSystem..UA_Period as sub  on acc.cAcc_Id=sub.cAcc_Id where sub.cAcc_Id='" + SqlText(item) + @"'
  group by acc.cAcc_Name,sub.cAcc_Id,sub.iYear,acc.cAcc_Path ";
-                    DataSet ds = new DataSet();
-                    ds = SQLHelper.SqlHelper.ExecuteDataset(connsql, CommandType.Text, sql3);
+                    DataSet ds = SQLHelper.SqlHelper.ExecuteDataset(connsql, CommandType.Text, sql3);
                     JArray tempdbs = JArray.Parse(JsonConvert.SerializeObject(ds.Tables[0]));
                     for (int i = 0; i < tempdbs.Count; i++)
                     {
@@ -209,7 +206,7 @@ from UFSystem..UA_Account as acc left join UFSystem..UA_Period as sub  on acc.cA
             {
                 EventLog myEventLog = new EventLog();//初始化日志
                 myEventLog.Source = "sydenia";
-                myEventLog.WriteEntry(e.Message.ToString(), EventLogEntryType.Warning);
+                myEventLog.WriteEntry(e.Message, EventLogEntryType.Warning);
                 return "";
             }
         }
@@ -223,9 +220,9 @@ from UFSystem..UA_Account as acc left join UFSystem..UA_Period as sub  on acc.cA
             {
                 // Each id in the comma-separated list becomes one Details entry. Its DsName holds
                 // the account id, not a database name.
-                string[] cAcc_Data_Num = cAcc_Id.Split(',');
+                string[] accountIds = cAcc_Id.Split(',');
                 List<Details> contentlist = new List<Details>();
-                foreach (var item in cAcc_Data_Num)
+                foreach (var item in accountIds)
                 {
                     Details details = new Details();
                     details.DsName = item;
@@ -252,7 +249,7 @@ from UFSystem..UA_Account as acc left join UFSystem..UA_Period as sub  on acc.cA
             {
                 EventLog myEventLog = new EventLog();//初始化日志
                 myEventLog.Source = "sydenia";
-                myEventLog.WriteEntry(e.Message.ToString(), EventLogEntryType.Warning);
+                myEventLog.WriteEntry(e.Message, EventLogEntryType.Warning);
                 // "" on failure means the caller gets no JSON at all rather than a partial list.
                 return "";
             }
@@ -311,7 +308,7 @@ deallocate my_cursor;
             {
                 EventLog myEventLog = new EventLog();//初始化日志
                 myEventLog.Source = "sydenia";
-                myEventLog.WriteEntry(e.Message.ToString(), EventLogEntryType.Warning);
+                myEventLog.WriteEntry(e.Message, EventLogEntryType.Warning);
             }
         }
 
@@ -325,8 +322,7 @@ deallocate my_cursor;
             {
                 String sql =
                     @"select * from UFSystem..UA_Account where 1=1 and cAcc_Id='" + SqlText(cAcc_Id) + "'";
-                DataSet ds = new DataSet();
-                ds = SQLHelper.SqlHelper.ExecuteDataset(connsql
+                DataSet ds = SQLHelper.SqlHelper.ExecuteDataset(connsql
                     , CommandType.Text
                     , sql);
                 if (ds.Tables.Count > 0)
@@ -342,7 +338,7 @@ deallocate my_cursor;
             {
                 EventLog myEventLog = new EventLog();//初始化日志
                 myEventLog.Source = "sydenia";
-                myEventLog.WriteEntry(e.Message.ToString(), EventLogEntryType.Warning);
+                myEventLog.WriteEntry(e.Message, EventLogEntryType.Warning);
                 return new DataTable();
             }
         }
@@ -353,8 +349,7 @@ deallocate my_cursor;
             {
                 String sql =
                     @"select * from UFSystem..UA_Account_sub where 1=1 and cAcc_Id='" + SqlText(cAcc_Id) + "'";
-                DataSet ds = new DataSet();
-                ds = SQLHelper.SqlHelper.ExecuteDataset(connsql
+                DataSet ds = SQLHelper.SqlHelper.ExecuteDataset(connsql
                     , CommandType.Text
                     , sql);
                 if (ds.Tables.Count > 0)
@@ -370,7 +365,7 @@ deallocate my_cursor;
             {
                 EventLog myEventLog = new EventLog();//初始化日志
                 myEventLog.Source = "sydenia";
-                myEventLog.WriteEntry(e.Message.ToString(), EventLogEntryType.Warning);
+                myEventLog.WriteEntry(e.Message, EventLogEntryType.Warning);
                 return new DataTable();
             }
         }
@@ -381,8 +376,7 @@ deallocate my_cursor;
             {
                 String sql =
                     @"select * from UFSystem..UA_Period where 1=1 and cAcc_Id='" + SqlText(cAcc_Id) + "'";
-                DataSet ds = new DataSet();
-                ds = SQLHelper.SqlHelper.ExecuteDataset(connsql
+                DataSet ds = SQLHelper.SqlHelper.ExecuteDataset(connsql
                     , CommandType.Text
                     , sql);
                 if (ds.Tables.Count > 0)
@@ -398,7 +392,7 @@ deallocate my_cursor;
             {
                 EventLog myEventLog = new EventLog();//初始化日志
                 myEventLog.Source = "sydenia";
-                myEventLog.WriteEntry(e.Message.ToString(), EventLogEntryType.Warning);
+                myEventLog.WriteEntry(e.Message, EventLogEntryType.Warning);
                 return new DataTable();
             }
         }
@@ -411,8 +405,7 @@ deallocate my_cursor;
                 // Users without a UA_HoldAuth row for the account are left out.
                 String sql =
                     @"SELECT U.* FROM UFSystem..UA_User as U  WHERE U.iAdmin=0  and U.cUser_Id IN (SELECT H.cUser_Id  From UFSystem..UA_HoldAuth as H  where h.cAcc_Id='"+ SqlText(cAcc_Id)+"' )";
-                DataSet ds = new DataSet();
-                ds = SQLHelper.SqlHelper.ExecuteDataset(connsql
+                DataSet ds = SQLHelper.SqlHelper.ExecuteDataset(connsql
                     , CommandType.Text
                     , sql);
                 if (ds.Tables.Count > 0)
@@ -428,7 +421,7 @@ deallocate my_cursor;
             {
                 EventLog myEventLog = new EventLog();//初始化日志
                 myEventLog.Source = "sydenia";
-                myEventLog.WriteEntry(e.Message.ToString(), EventLogEntryType.Warning);
+                myEventLog.WriteEntry(e.Message, EventLogEntryType.Warning);
                 return new DataTable();
             }
         }
@@ -439,8 +432,7 @@ deallocate my_cursor;
             {
                 String sql =
                     @"select * from UFSystem..UA_HoldAuth  where 1=1 and cAcc_Id='" + SqlText(cAcc_Id) + "'";
-                DataSet ds = new DataSet();
-                ds = SQLHelper.SqlHelper.ExecuteDataset(connsql
+                DataSet ds = SQLHelper.SqlHelper.ExecuteDataset(connsql
                     , CommandType.Text
                     , sql);
                 if (ds.Tables.Count > 0)
@@ -456,7 +448,7 @@ deallocate my_cursor;
             {
                 EventLog myEventLog = new EventLog();//初始化日志
                 myEventLog.Source = "sydenia";
-                myEventLog.WriteEntry(e.Message.ToString(), EventLogEntryType.Warning);
+                myEventLog.WriteEntry(e.Message, EventLogEntryType.Warning);
                 return new DataTable();
             }
         }
@@ -480,8 +472,8 @@ deallocate my_cursor;
 
                 // The inserts run on a background task, so this method returns before they finish.
                 // Their errors are logged only inside AccountInsert and never reach the caller.
-                Task task1 = new Task(() => { AccountInsert(systemdata, datanum, newDataNum, datapath); });
-                task1.Start();
+                Task task = new Task(() => { AccountInsert(systemdata, datanum, newDataNum, datapath); });
+                task.Start();
              
             }
             catch (Exception e)
@@ -499,17 +491,17 @@ deallocate my_cursor;
                 var json = JObject.Parse(systemdata);
                 // Expects data.content to be Base64 of compressed UTF-8 JSON, shaped like the
                 // T3UFsystem object that GetAccInfo packs.
-                JObject jbbb = JObject.Parse(Encoding.UTF8.GetString(InfoHelper.Decompress(Convert.FromBase64String(json["data"]["content"].ToString()))));
+                JObject tables = JObject.Parse(Encoding.UTF8.GetString(InfoHelper.Decompress(Convert.FromBase64String(json["data"]["content"].ToString()))));
                 StringBuilder sqls = new StringBuilder();
                 // UA_Account and UA_User go in one text batch that runs first. The remaining three
                 // tables are written afterwards from DataTables. If the batch throws, the later
                 // tables are not written.
-                sqls.Append(InsertUA_Account(jbbb,NewDBName, datapath) + "\r\n");
-                sqls.Append(InsertUA_User(jbbb,NewDBName) + "\r\n");
+                sqls.Append(InsertUA_Account(tables,NewDBName, datapath) + "\r\n");
+                sqls.Append(InsertUA_User(tables,NewDBName) + "\r\n");
                 SQLHelper.SqlHelper.ExecuteNonQuery(connsql, CommandType.Text, sqls.ToString());
-                SQLHelper.SqlHelper.ExecuteNonQuery(connsql, "UA_Account_sub", InsertUA_Account_sub(jbbb,NewDBName));
-                SQLHelper.SqlHelper.ExecuteNonQuery(connsql, "UA_Period", InsertUA_Period(jbbb, NewDBName));
-                SQLHelper.SqlHelper.ExecuteNonQuery(connsql, "UA_HoldAuth", InsertUA_HoldAuth(jbbb, NewDBName));
+                SQLHelper.SqlHelper.ExecuteNonQuery(connsql, "UA_Account_sub", InsertUA_Account_sub(tables,NewDBName));
+                SQLHelper.SqlHelper.ExecuteNonQuery(connsql, "UA_Period", InsertUA_Period(tables, NewDBName));
+                SQLHelper.SqlHelper.ExecuteNonQuery(connsql, "UA_HoldAuth", InsertUA_HoldAuth(tables, NewDBName));
             }
             catch (Exception e)
             {
@@ -519,43 +511,43 @@ deallocate my_cursor;
             }
         }
 
-        private String InsertUA_Account(JObject jbbb, String NewDBName,string datapath)
+        private String InsertUA_Account(JObject tables, String NewDBName,string datapath)
         {
             try
             {
                 // Every column is written as a quoted string literal. cAcc_Id is replaced with the
                 // new account number and cAcc_Path with the new data path. A null value becomes an
                 // empty string, because concatenating null yields ''.
-                JArray accarray = JArray.Parse(jbbb["UA_Account"].ToString());
-                StringBuilder str3 = new StringBuilder();
-                str3.Append("INSERT INTO [UFsystem]..[UA_Account] (");
-                StringBuilder str4 = new StringBuilder();
-                str4.Append(" VALUES ( ");
+                JArray accarray = JArray.Parse(tables["UA_Account"].ToString());
+                StringBuilder columns = new StringBuilder();
+                columns.Append("INSERT INTO [UFsystem]..[UA_Account] (");
+                StringBuilder values = new StringBuilder();
+                values.Append(" VALUES ( ");
                 foreach (var item in accarray)
                 {
-                    foreach (KeyValuePair<string, JToken> item2 in (JObject)item)
+                    foreach (KeyValuePair<string, JToken> field in (JObject)item)
                     {
-                        if (item2.Key.ToLower() == "cacc_id")
+                        if (field.Key.ToLower() == "cacc_id")
                         {
-                            str3.Append(SqlName(item2.Key) + ",");
-                            str4.Append("'" + SqlText(NewDBName) + "',");
+                            columns.Append(SqlName(field.Key) + ",");
+                            values.Append("'" + SqlText(NewDBName) + "',");
                         }
-                        else if (item2.Key.ToLower() == "cacc_path")
+                        else if (field.Key.ToLower() == "cacc_path")
                         {
                              
-                            str3.Append(SqlName(item2.Key) + ",");
-                            str4.Append("'" + SqlText(datapath) + "',");
+                            columns.Append(SqlName(field.Key) + ",");
+                            values.Append("'" + SqlText(datapath) + "',");
                         }
                         else
                         {
-                            str3.Append(SqlName(item2.Key) + ",");
-                            str4.Append("'" + SqlText(item2.Value?.ToString()) + "',");
+                            columns.Append(SqlName(field.Key) + ",");
+                            values.Append("'" + SqlText(field.Value?.ToString()) + "',");
                         }
                     }
                 }
                 // The trailing commas are trimmed from both the column list and the value list, so
                 // each list closes cleanly with ")".
-                return str3.ToString().Trim(',') + ")" + str4.ToString().Trim(',') + ")";
+                return columns.ToString().Trim(',') + ")" + values.ToString().Trim(',') + ")";
 
             }
             catch (Exception e)
@@ -568,12 +560,11 @@ deallocate my_cursor;
         }
 
 
-        private DataTable InsertUA_Account_sub(JObject jbbb, String NewDBName)
+        private DataTable InsertUA_Account_sub(JObject tables, String NewDBName)
         {
             try
             {
-                DataTable dt = new DataTable();
-                dt = JsonConvert.DeserializeObject<DataTable>(jbbb["UA_Account_sub"].ToString());
+                DataTable dt = JsonConvert.DeserializeObject<DataTable>(tables["UA_Account_sub"].ToString());
                 // Removing cAcc_Id discards the old ids. Re-adding it with DefaultValue set fills
                 // every existing row with NewDBName. SetOrdinal then puts the column back in its
                 // original position, so the column order matches the source. If the column is
@@ -595,12 +586,11 @@ deallocate my_cursor;
             }
         }
 
-        private DataTable InsertUA_Period(JObject jbbb, String NewDBName)
+        private DataTable InsertUA_Period(JObject tables, String NewDBName)
         {
             try
             {
-                DataTable dt = new DataTable();
-                dt = JsonConvert.DeserializeObject<DataTable>(jbbb["UA_Period"].ToString());
+                DataTable dt = JsonConvert.DeserializeObject<DataTable>(tables["UA_Period"].ToString());
                 // Same column swap as for UA_Account_sub, so every period row is tied to the new
                 // account number.
                 DataColumn dc = dt.Columns["cAcc_Id"];
@@ -620,46 +610,46 @@ deallocate my_cursor;
             }
         }
 
-        private String InsertUA_User(JObject jbbb,String NewDBName)
+        private String InsertUA_User(JObject tables,String NewDBName)
         {
             try
             {
-                JArray useararray = JArray.Parse(jbbb["UA_User"].ToString());
+                JArray userArray = JArray.Parse(tables["UA_User"].ToString());
                 String str = "";
                 // Each user produces its own guarded INSERT, and the statements are joined with
                 // line breaks into one batch.
-                foreach (JObject useritem in useararray)
+                foreach (JObject useritem in userArray)
                 {
                     StringBuilder selectstatement = new StringBuilder();
-                    StringBuilder str3 = new StringBuilder();
-                    str3.Append("INSERT INTO [UFsystem]..[UA_User] (");
-                    StringBuilder str4 = new StringBuilder();
-                    str4.Append(" VALUES ");
-                    str4.Append(" ( ");
-                    foreach (KeyValuePair<string, JToken> item2 in (JObject)useritem)
+                    StringBuilder columns = new StringBuilder();
+                    columns.Append("INSERT INTO [UFsystem]..[UA_User] (");
+                    StringBuilder values = new StringBuilder();
+                    values.Append(" VALUES ");
+                    values.Append(" ( ");
+                    foreach (KeyValuePair<string, JToken> field in useritem)
                     {
-                        if(item2.Key.ToLower() == "cuser_id")
+                        if(field.Key.ToLower() == "cuser_id")
                         {
                             // The IF NOT EXISTS guard applies only to the single INSERT that
                             // follows it, so a user id already present in UA_User is skipped
                             // rather than duplicated. It is built in a separate buffer, so the
                             // position of cUser_Id among the keys doesn't matter.
-                            selectstatement.Append("if  not exists (select cUser_Id from UA_User where cUser_Id='" + SqlText(item2.Value?.ToString()) + "')");
+                            selectstatement.Append("if  not exists (select cUser_Id from UA_User where cUser_Id='" + SqlText(field.Value?.ToString()) + "')");
                         }
-                        if (item2.Key.ToLower()== "cacc_id")
+                        if (field.Key.ToLower()== "cacc_id")
                         {
                             // A cAcc_Id column in the user row, if present, is rewritten to the
                             // new account number. All other values are copied as text.
-                            str3.Append(SqlName(item2.Key) + ",");
-                            str4.Append("'" + SqlText(NewDBName) + "',");
+                            columns.Append(SqlName(field.Key) + ",");
+                            values.Append("'" + SqlText(NewDBName) + "',");
                         }
                         else
                         {
-                            str3.Append(SqlName(item2.Key) + ",");
-                            str4.Append("'" + SqlText(item2.Value?.ToString()) + "',");
+                            columns.Append(SqlName(field.Key) + ",");
+                            values.Append("'" + SqlText(field.Value?.ToString()) + "',");
                         }
                     }
-                    str = str + "\r\n" + selectstatement + "\r\n" + str3.ToString().Trim(',') + ")" + str4.ToString().Trim(',') + ")";
+                    str = str + "\r\n" + selectstatement + "\r\n" + columns.ToString().Trim(',') + ")" + values.ToString().Trim(',') + ")";
                 }
                 return str;
             }
@@ -672,15 +662,14 @@ deallocate my_cursor;
             }
         }
 
-        private DataTable InsertUA_HoldAuth(JObject jbbb, String NewDBName)
+        private DataTable InsertUA_HoldAuth(JObject tables, String NewDBName)
         {
             try
             {
                 // This parse only checks that UA_HoldAuth is a JSON array. Anything else throws,
                 // and an empty table is returned.
-                JArray.Parse(jbbb["UA_HoldAuth"].ToString());
-                DataTable dt = new DataTable();
-                dt = JsonConvert.DeserializeObject<DataTable>(jbbb["UA_HoldAuth"].ToString());
+                JArray.Parse(tables["UA_HoldAuth"].ToString());
+                DataTable dt = JsonConvert.DeserializeObject<DataTable>(tables["UA_HoldAuth"].ToString());
                 // Same column swap, so every rights row points at the new account number.
                 DataColumn dc = dt.Columns["cAcc_Id"];
                 int index = dc.Ordinal;

@@ -26,25 +26,25 @@ namespace ObdeDor.DBS
         {
             try
             {
-                DBS_AccInfo dBS_AccInfo = new DBS_AccInfo();
+                DBS_AccInfo accInfo = new DBS_AccInfo();
                 SystemInfo systemInfo = new SystemInfo();
                 if (Product.Contains("T3"))
                 {
-                    DBST3 dBST3 = new DBST3();
-                    List<AccList> accLists = dBST3.Getsystem(Version, VersionNo);
+                    DBST3 t3 = new DBST3();
+                    List<AccList> accLists = t3.Getsystem(Version, VersionNo);
                     systemInfo.dbnamelist = (from s in accLists
                                              select s.cAcc_Num).Distinct().ToArray();
-                    dBS_AccInfo.AccList = accLists;
+                    accInfo.AccList = accLists;
                 }
                 else if (Product.Contains("T6"))
                 {
-                    DBST6 dBST6 = new DBST6();
-                    List<AccList> accLists = dBST6.Getsystem(Version, VersionNo);
+                    DBST6 t6 = new DBST6();
+                    List<AccList> accLists = t6.Getsystem(Version, VersionNo);
                     systemInfo.dbnamelist = (from s in accLists
                                              select s.cAcc_Num).Distinct().ToArray();
-                    dBS_AccInfo.AccList = accLists;
+                    accInfo.AccList = accLists;
                 }
-                systemInfo.SQLVersion = SQLHelper.SqlHelper.GetSQLServerVersion(connsql).ToString();
+                systemInfo.SQLVersion = SQLHelper.SqlHelper.GetSQLServerVersion(connsql);
                 systemInfo.datapath = Datapath;
                 systemInfo.Version = Version;
                 systemInfo.VersionNo = VersionNo;
@@ -63,14 +63,14 @@ namespace ObdeDor.DBS
 
 
                 }
-                dBS_AccInfo.systeminfo = systemInfo;
+                accInfo.systeminfo = systemInfo;
 
 
-                return JsonConvert.SerializeObject(dBS_AccInfo);
+                return JsonConvert.SerializeObject(accInfo);
             }
             catch (Exception ex)
             {
-                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message.ToString(), EventLogEntryType.Error);
+                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message, EventLogEntryType.Error);
 
                 return "";
             }
@@ -95,14 +95,14 @@ namespace ObdeDor.DBS
             if (T3T6Products() == "T3")
             {
                 GetT3Ver();
-                DBST3 dBST3 = new DBST3();
-                return dBST3.GetAccInfo(caccid, orgid, Version);
+                DBST3 t3 = new DBST3();
+                return t3.GetAccInfo(caccid, orgid, Version);
             }
             else
             {
                 GetT6Ver();
-                DBST6 dBST6 = new DBST6();
-                return dBST6.GetAccInfo(caccid, orgid, Version);
+                DBST6 t6 = new DBST6();
+                return t6.GetAccInfo(caccid, orgid, Version);
             }
         }
         public string DBCCInfo(string caccid)
@@ -110,14 +110,14 @@ namespace ObdeDor.DBS
             if (T3T6Products() == "T3")
             {
                 GetT3Ver();
-                DBST3 dBST3 = new DBST3();
-                return dBST3.DBCCInfo(caccid);
+                DBST3 t3 = new DBST3();
+                return t3.DBCCInfo(caccid);
             }
             else
             {
                 GetT6Ver();
-                DBST6 dBST6 = new DBST6();
-                return dBST6.DBCCInfo(caccid);
+                DBST6 t6 = new DBST6();
+                return t6.DBCCInfo(caccid);
             }
         }
         #endregion
@@ -128,13 +128,13 @@ namespace ObdeDor.DBS
         {
             if (Product.Contains("T3"))
             {
-                DBST3 dBST3 = new DBST3();
-                dBST3.UFsystemADD(identify, accountid, taskId, database, Version, Datapath);
+                DBST3 t3 = new DBST3();
+                t3.UFsystemADD(identify, accountid, taskId, database, Version, Datapath);
             }
             else if (Product.Contains("T6"))
             {
-                DBST6 dBST6 = new DBST6();
-                dBST6.UFsystemADD(identify, accountid, taskId, database, Version, Datapath);
+                DBST6 t6 = new DBST6();
+                t6.UFsystemADD(identify, accountid, taskId, database, Version, Datapath);
             }
         }
         #endregion
@@ -146,21 +146,21 @@ namespace ObdeDor.DBS
             {
 
 
-                JObject jsonEAP_Account = JObject.Parse(data);
-                JArray year = JArray.Parse(jsonEAP_Account["year"].ToString());
+                JObject json = JObject.Parse(data);
+                JArray year = JArray.Parse(json["year"].ToString());
                 foreach (var k in year)
                 {
-                    string path = Datapath + @"\ZT" + jsonEAP_Account["newdatanum"]?.ToString() + @"\" + k.ToString();
+                    string path = Datapath + @"\ZT" + json["newdatanum"]?.ToString() + @"\" + k.ToString();
                     if (!Directory.Exists(path))
                     {
                         Directory.CreateDirectory(path);
                     }
                 }
-                return jsonEAP_Account["newdatanum"].ToString();
+                return json["newdatanum"].ToString();
             }
             catch (Exception ex)
             {
-                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message.ToString(), EventLogEntryType.Error);
+                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message, EventLogEntryType.Error);
 
                 return "";
             }
@@ -202,7 +202,7 @@ namespace ObdeDor.DBS
             }
             catch (Exception ex)
             {
-                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message.ToString(), EventLogEntryType.Error);
+                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message, EventLogEntryType.Error);
 
             }
 
@@ -212,8 +212,8 @@ namespace ObdeDor.DBS
             RegistryHelper rh = new RegistryHelper();
             string v = "";
             string vt = rh.GetRegistData("Version Text Content", @"\UFSOFT\WF\V8.520\Appearance", "SOFTWARE");
-            Regex regex1 = new Regex(@"^\d{1,2}\.\d{1,2}\.\d{1,2}\.\d{1,5}");
-            if (!regex1.IsMatch(vt))
+            Regex fullVersion = new Regex(@"^\d{1,2}\.\d{1,2}\.\d{1,2}\.\d{1,5}");
+            if (!fullVersion.IsMatch(vt))
             {
                 Regex regex = new Regex(@"\d\.\d");
                 v = "0" + regex.Match(vt).Value + "0.0.00000";

@@ -25,62 +25,62 @@ namespace ObdeDor.DBS
         {
             try
             {
-                TplussystemAttribute T = new TplussystemAttribute();
+                TplussystemAttribute system = new TplussystemAttribute();
                 RegistryHelper rh = new RegistryHelper();
-                T.LastInstallPath = rh.GetRegistData("TPlus_LastInstallPath", @"\Lanmeria", "SOFTWARE");
-                T.lastInstallEdition = rh.GetRegistData("TPlus_lastInstallEdition", @"\Lanmeria", "SOFTWARE");
-                T.LastInstallVersion = rh.GetRegistData("TPlus_LastInstallVersion", @"\Lanmeria", "SOFTWARE");
-                T.DBserverPath = rh.GetRegistData("InstalledPath", @"\Lanmeria\TPlus" + T.lastInstallEdition + @"\" + T.LastInstallVersion + @"\DBserver", "SOFTWARE");
-                T.AppServerPath = rh.GetRegistData("InstalledPath", @"\Lanmeria\TPlus" + T.lastInstallEdition + @"\" + T.LastInstallVersion + @"\AppServer", "SOFTWARE");
-                if (!T.AppServerPath.IsNullOrEmpty() || !T.LastInstallPath.IsNullOrEmpty())
+                system.LastInstallPath = rh.GetRegistData("TPlus_LastInstallPath", @"\Lanmeria", "SOFTWARE");
+                system.lastInstallEdition = rh.GetRegistData("TPlus_lastInstallEdition", @"\Lanmeria", "SOFTWARE");
+                system.LastInstallVersion = rh.GetRegistData("TPlus_LastInstallVersion", @"\Lanmeria", "SOFTWARE");
+                system.DBserverPath = rh.GetRegistData("InstalledPath", @"\Lanmeria\TPlus" + system.lastInstallEdition + @"\" + system.LastInstallVersion + @"\DBserver", "SOFTWARE");
+                system.AppServerPath = rh.GetRegistData("InstalledPath", @"\Lanmeria\TPlus" + system.lastInstallEdition + @"\" + system.LastInstallVersion + @"\AppServer", "SOFTWARE");
+                if (!system.AppServerPath.IsNullOrEmpty() || !system.LastInstallPath.IsNullOrEmpty())
                 {
-                    string configpath = T.AppServerPath.IsNullOrEmpty() ? T.LastInstallPath + @"\Appserver\config\DataBaseConfig.xml" : T.AppServerPath + @"\config\DataBaseConfig.xml";
+                    string configpath = system.AppServerPath.IsNullOrEmpty() ? system.LastInstallPath + @"\Appserver\config\DataBaseConfig.xml" : system.AppServerPath + @"\config\DataBaseConfig.xml";
                     if (File.Exists(configpath))
                     {
-                        config the = InfoHelper.GetRecordChildren<config>(configpath, "db", "dsname", "default");
-                        T.server = the.db.server;
-                        T.type = the.db.type;
-                        T.instance = the.db.instance;
-                        T.user = the.db.user;
-                        T.password = InfoHelper.Base64Decode(Encoding.ASCII, the.db.password);
-                        if (T.server.IsNullOrEmpty() || T.instance.IsNullOrEmpty() || T.user.IsNullOrEmpty())
+                        config dbConfig = InfoHelper.GetRecordChildren<config>(configpath, "db", "dsname", "default");
+                        system.server = dbConfig.db.server;
+                        system.type = dbConfig.db.type;
+                        system.instance = dbConfig.db.instance;
+                        system.user = dbConfig.db.user;
+                        system.password = InfoHelper.Base64Decode(Encoding.ASCII, dbConfig.db.password);
+                        if (system.server.IsNullOrEmpty() || system.instance.IsNullOrEmpty() || system.user.IsNullOrEmpty())
                         {
                             connsql = @"server=.;database=master;integrated security=SSPI;Connection Timeout=60";
-                            T.instance = @"UFTSystem";
+                            system.instance = @"UFTSystem";
                         }
                         else
                         {
-                            connsql = "   Data Source=" + T.server + ";Initial Catalog=" + T.instance + ";User ID=" + T.user + ";Password=" + T.password + ";Persist Security Info=True;Connection Lifetime=5;";
+                            connsql = "   Data Source=" + system.server + ";Initial Catalog=" + system.instance + ";User ID=" + system.user + ";Password=" + system.password + ";Persist Security Info=True;Connection Lifetime=5;";
                         }
 
-                        T.MaxVersion = GetSysVersionNo();
-                        this.Systeminfo = T;
+                        system.MaxVersion = GetSysVersionNo();
+                        this.Systeminfo = system;
                     }
                     else
                     {
                         connsql = @"server=.;database=master;integrated security=SSPI;Connection Timeout=60";
-                        T.instance = @"UFTSystem";
-                        T.MaxVersion = GetSysVersionNo();
-                        this.Systeminfo = T;
+                        system.instance = @"UFTSystem";
+                        system.MaxVersion = GetSysVersionNo();
+                        this.Systeminfo = system;
                     }
 
                 }
                 else
                 {
                     connsql = @"server=.;database=master;integrated security=SSPI;Connection Timeout=60";
-                    T.instance = @"UFTSystem";
-                    T.MaxVersion = GetSysVersionNo();
-                    this.Systeminfo = T;
+                    system.instance = @"UFTSystem";
+                    system.MaxVersion = GetSysVersionNo();
+                    this.Systeminfo = system;
                 }
             }
             catch (Exception ex)
             {
-                TplussystemAttribute T = new TplussystemAttribute();
+                TplussystemAttribute system = new TplussystemAttribute();
                 connsql = @"server=.;database=master;integrated security=SSPI;Connection Timeout=60";
-                T.instance = @"UFTSystem";
-                T.MaxVersion = GetSysVersionNo();
-                this.Systeminfo = T;
-                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message.ToString(), EventLogEntryType.Error);
+                system.instance = @"UFTSystem";
+                system.MaxVersion = GetSysVersionNo();
+                this.Systeminfo = system;
+                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message, EventLogEntryType.Error);
             }
 
         }
@@ -91,8 +91,7 @@ namespace ObdeDor.DBS
             try
             {
                 string sql = @"SELECT SysVersionNo  FROM UFTSystem..EAP_ConfigPath";
-                DataSet ds = new DataSet();
-                ds = SqlHelper.ExecuteDataset(connsql, CommandType.Text, sql);
+                DataSet ds = SqlHelper.ExecuteDataset(connsql, CommandType.Text, sql);
                 if (InfoHelper.CheckDataSetNotEmpty(ds))
                 {
                     return ds.Tables[0].Rows[0][0].ToString();
@@ -105,7 +104,7 @@ namespace ObdeDor.DBS
             }
             catch (Exception ex)
             {
-                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message.ToString(), EventLogEntryType.Error);
+                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message, EventLogEntryType.Error);
 
                 return "";
             }
@@ -144,7 +143,7 @@ namespace ObdeDor.DBS
             }
             catch (Exception ex)
             {
-                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message.ToString(), EventLogEntryType.Error);
+                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message, EventLogEntryType.Error);
 
             }
         }
@@ -169,18 +168,16 @@ select a.cAcc_Name,a.cAcc_Num,a.DsName,a.cAcc_Path,a.Version,a.VersionNo,SizeMB 
 "from sys.databases db)b  on a.DsName=b.name collate Chinese_PRC_90_CI_AI  ORDER BY a.cAcc_Num  \r\n";
 
 
-            DataSet info = new DataSet();
-            info = SQLHelper.SqlHelper.ExecuteDataset(connsql, CommandType.Text, sql);
+            DataSet info = SQLHelper.SqlHelper.ExecuteDataset(connsql, CommandType.Text, sql);
 
-            DBS_AccInfo dBS_AccInfo = new DBS_AccInfo();
+            DBS_AccInfo accInfo = new DBS_AccInfo();
 
             SystemInfo systemInfo = new SystemInfo();
 
-            systemInfo.SQLVersion = SQLHelper.SqlHelper.GetSQLServerVersion(connsql).ToString();
-            DataTable dt_table = new DataTable();
-            dt_table = info.Tables[0].Copy();
+            systemInfo.SQLVersion = SQLHelper.SqlHelper.GetSQLServerVersion(connsql);
+            DataTable dt_table = info.Tables[0].Copy();
             dt_table.TableName = "AccList";
-            dBS_AccInfo.AccList = dt_table;
+            accInfo.AccList = dt_table;
 
 
             List<AccList> accLists = new List<AccList>();
@@ -204,7 +201,7 @@ select a.cAcc_Name,a.cAcc_Num,a.DsName,a.cAcc_Path,a.Version,a.VersionNo,SizeMB 
             }
             catch (Exception ex)
             {
-                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message.ToString(), EventLogEntryType.Error);
+                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message, EventLogEntryType.Error);
 
             }
 
@@ -228,10 +225,10 @@ select a.cAcc_Name,a.cAcc_Num,a.DsName,a.cAcc_Path,a.Version,a.VersionNo,SizeMB 
 
 
             }
-            dBS_AccInfo.systeminfo = systemInfo;
+            accInfo.systeminfo = systemInfo;
 
 
-            return JsonConvert.SerializeObject(dBS_AccInfo);
+            return JsonConvert.SerializeObject(accInfo);
         }
         #endregion
 
@@ -244,8 +241,7 @@ select a.cAcc_Name,a.cAcc_Num,a.DsName,a.cAcc_Path,a.Version,a.VersionNo,SizeMB 
             try
             {
                 string sql = @"select FileName from master..sysdatabases where name = '" + SystemName?.Replace("'", "''") + @"';";
-                DataSet ds = new DataSet();
-                ds = SQLHelper.SqlHelper.ExecuteDataset(connsql, CommandType.Text, sql);
+                DataSet ds = SQLHelper.SqlHelper.ExecuteDataset(connsql, CommandType.Text, sql);
                 if (InfoHelper.CheckDataSetNotEmpty(ds))
                 {
                     return ds.Tables[0].Rows[0][0].ToString().Replace("\\UFTSystem.mdf", "");
@@ -257,7 +253,7 @@ select a.cAcc_Name,a.cAcc_Num,a.DsName,a.cAcc_Path,a.Version,a.VersionNo,SizeMB 
             }
             catch (Exception ex)
             {
-                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message.ToString(), EventLogEntryType.Error);
+                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message, EventLogEntryType.Error);
 
                 return "";
             }
@@ -285,7 +281,7 @@ select a.cAcc_Name,a.cAcc_Num,a.DsName,a.cAcc_Path,a.Version,a.VersionNo,SizeMB 
             }
             catch (Exception ex)
             {
-                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message.ToString(), EventLogEntryType.Error);
+                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message, EventLogEntryType.Error);
 
                 return false;
             }
@@ -297,28 +293,28 @@ select a.cAcc_Name,a.cAcc_Num,a.DsName,a.cAcc_Path,a.Version,a.VersionNo,SizeMB 
             try
             {
 
-                JObject jsonEAP_Account = JObject.Parse(json);
-                JObject content = JObject.Parse(jsonEAP_Account["data"]["content"].ToString());
+                JObject response = JObject.Parse(json);
+                JObject content = JObject.Parse(response["data"]["content"].ToString());
                 JObject table_EAP_Account = JObject.Parse(content["EAP_Account"].ToString());
-                StringBuilder TPlusAccountINSERT = new StringBuilder();
-                TPlusAccountINSERT.Append("INSERT INTO [" + Systeminfo.instance + "]..[EAP_Account] (");
-                StringBuilder TPlusAccountINSERT002 = new StringBuilder();
-                TPlusAccountINSERT002.Append(" VALUES ( ");
+                StringBuilder columns = new StringBuilder();
+                columns.Append("INSERT INTO [" + Systeminfo.instance + "]..[EAP_Account] (");
+                StringBuilder values = new StringBuilder();
+                values.Append(" VALUES ( ");
                 foreach (var item in table_EAP_Account)
                 {
                     if (item.Key.ToLower() == "ts") { continue; }
-                    if (item.Key.ToLower() == "dsname") { TPlusAccountINSERT.Append("[" + item.Key + "],"); TPlusAccountINSERT002.Append("'" + dsname?.Replace("'", "''") + "',"); continue; }
-                    if (item.Key.ToLower() == "id") { TPlusAccountINSERT.Append("[" + item.Key + "],"); TPlusAccountINSERT002.Append("'" + Guid.NewGuid().ToString() + "',"); continue; }
-                    if (item.Key.ToLower() == "cacc_num") { TPlusAccountINSERT.Append("[" + item.Key + "],"); TPlusAccountINSERT002.Append("'" + cacc_num + "',"); continue; }
-                    TPlusAccountINSERT.Append("[" + item.Key.Replace("]", "]]") + "],");
-                    TPlusAccountINSERT002.Append(("'" + item.Value?.ToString().Replace("'", "''") + "',"));
+                    if (item.Key.ToLower() == "dsname") { columns.Append("[" + item.Key + "],"); values.Append("'" + dsname?.Replace("'", "''") + "',"); continue; }
+                    if (item.Key.ToLower() == "id") { columns.Append("[" + item.Key + "],"); values.Append("'" + Guid.NewGuid().ToString() + "',"); continue; }
+                    if (item.Key.ToLower() == "cacc_num") { columns.Append("[" + item.Key + "],"); values.Append("'" + cacc_num + "',"); continue; }
+                    columns.Append("[" + item.Key.Replace("]", "]]") + "],");
+                    values.Append("'" + item.Value?.ToString().Replace("'", "''") + "',");
                 }
-                return TPlusAccountINSERT.ToString().Trim(',') + ")" + TPlusAccountINSERT002.ToString().Trim(',') + ")";
+                return columns.ToString().Trim(',') + ")" + values.ToString().Trim(',') + ")";
 
             }
             catch (Exception ex)
             {
-                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message.ToString(), EventLogEntryType.Warning);
+                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message, EventLogEntryType.Warning);
 
                 return "";
             }
@@ -329,33 +325,33 @@ select a.cAcc_Name,a.cAcc_Num,a.DsName,a.cAcc_Path,a.Version,a.VersionNo,SizeMB 
             try
             {
 
-                JObject jsonEAP_Account = JObject.Parse(json);
-                JObject content = JObject.Parse(jsonEAP_Account["data"]["content"].ToString());
+                JObject response = JObject.Parse(json);
+                JObject content = JObject.Parse(response["data"]["content"].ToString());
                 JArray jarray_EAP_USER = JArray.Parse(content["EAP_User"].ToString());
-                string execJson = "";
+                string userSql = "";
                 foreach (var item in jarray_EAP_USER)
                 {
-                    StringBuilder TPlusUserINSERT = new StringBuilder();
-                    TPlusUserINSERT.Append("INSERT INTO [" + Systeminfo.instance + "]..[EAP_User] (");
-                    StringBuilder TPlusUserINSERT002 = new StringBuilder();
-                    TPlusUserINSERT002.Append(" VALUES ( ");
-                    foreach (var items in JObject.FromObject(item))
+                    StringBuilder columns = new StringBuilder();
+                    columns.Append("INSERT INTO [" + Systeminfo.instance + "]..[EAP_User] (");
+                    StringBuilder values = new StringBuilder();
+                    values.Append(" VALUES ( ");
+                    foreach (var field in JObject.FromObject(item))
                     {
-                        if (items.Key.ToLower() == "id".ToLower()) { continue; }
-                        if (items.Key.ToLower() == "cAcc_Num".ToLower()) { TPlusUserINSERT.Append("[" + items.Key + "],"); TPlusUserINSERT002.Append("'" + cAcc_Num + "',"); continue; }
-                        TPlusUserINSERT.Append("[" + items.Key.Replace("]", "]]") + "],");
-                        TPlusUserINSERT002.Append(("'" + items.Value?.ToString().Replace("'", "''") + "',"));
+                        if (field.Key.ToLower() == "id") { continue; }
+                        if (field.Key.ToLower() == "cacc_num") { columns.Append("[" + field.Key + "],"); values.Append("'" + cAcc_Num + "',"); continue; }
+                        columns.Append("[" + field.Key.Replace("]", "]]") + "],");
+                        values.Append("'" + field.Value?.ToString().Replace("'", "''") + "',");
                     }
-                    execJson += "\r\n" + TPlusUserINSERT.ToString().Trim(',') + ")" + TPlusUserINSERT002.ToString().Trim(',') + ")";
-                    TPlusUserINSERT.Clear();
-                    TPlusUserINSERT002.Clear();
+                    userSql += "\r\n" + columns.ToString().Trim(',') + ")" + values.ToString().Trim(',') + ")";
+                    columns.Clear();
+                    values.Clear();
                 }
-                return execJson;
+                return userSql;
 
             }
             catch (Exception ex)
             {
-                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message.ToString(), EventLogEntryType.Warning);
+                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message, EventLogEntryType.Warning);
 
                 return "";
             }
@@ -371,18 +367,17 @@ select a.cAcc_Name,a.cAcc_Num,a.DsName,a.cAcc_Path,a.Version,a.VersionNo,SizeMB 
             try
             {
                 string sql = @"select * from " + Systeminfo.instance + @"..EAP_Account where 1=1 " + InfoHelper.multi_condition("cAcc_Num", DsName);
-                DataSet MAdata = new DataSet();
-                MAdata = SQLHelper.SqlHelper.ExecuteDataset(connsql, CommandType.Text, sql);
+                DataSet accounts = SQLHelper.SqlHelper.ExecuteDataset(connsql, CommandType.Text, sql);
                 List<Details> details = new List<Details>();
-                JArray EAP_Account = JArray.Parse(JsonConvert.SerializeObject(MAdata.Tables[0]));
+                JArray EAP_Account = JArray.Parse(JsonConvert.SerializeObject(accounts.Tables[0]));
                 for (var q = 0; q < EAP_Account.Count; q++)
                 {
-                    Details details1 = new Details();
+                    Details detail = new Details();
 
-                    details1.DsName = EAP_Account[q]["DsName"].ToString();
+                    detail.DsName = EAP_Account[q]["DsName"].ToString();
                     string cAcc_Num = EAP_Account[q]["cAcc_Num"].ToString();
                     string sql1 = "select * from " + Systeminfo.instance + "..EAP_User where 1=1 and cAcc_Num=@cAcc_Num";
-                    DataSet MAdata1 = new DataSet();
+                    DataSet users = new DataSet();
                     using (SqlConnection conn = new SqlConnection(connsql))
                     using (SqlCommand cmd = new SqlCommand(sql1, conn))
                     {
@@ -390,18 +385,18 @@ select a.cAcc_Name,a.cAcc_Num,a.DsName,a.cAcc_Path,a.Version,a.VersionNo,SizeMB 
                         cmd.Parameters.AddWithValue("@cAcc_Num", cAcc_Num);
                         using (SqlDataAdapter adapter = new SqlDataAdapter(cmd))
                         {
-                            adapter.Fill(MAdata1);
+                            adapter.Fill(users);
                         }
                     }
-                    JArray EAP_User = JArray.Parse(JsonConvert.SerializeObject(MAdata1.Tables[0]));
+                    JArray EAP_User = JArray.Parse(JsonConvert.SerializeObject(users.Tables[0]));
 
 
-                    details1.Info = JsonConvert.SerializeObject(new UFTsystem
+                    detail.Info = JsonConvert.SerializeObject(new UFTsystem
                     {
                         EAP_Account = EAP_Account[q].ToString(),
                         EAP_User = EAP_User
                     });
-                    details.Add(details1);
+                    details.Add(detail);
                 }
 
                 return JsonConvert.SerializeObject(new DBS_AccList
@@ -414,7 +409,7 @@ select a.cAcc_Name,a.cAcc_Num,a.DsName,a.cAcc_Path,a.Version,a.VersionNo,SizeMB 
             }
             catch (Exception ex)
             {
-                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message.ToString(), EventLogEntryType.Warning);
+                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message, EventLogEntryType.Warning);
 
                 return "";
             }
@@ -426,16 +421,15 @@ select a.cAcc_Name,a.cAcc_Num,a.DsName,a.cAcc_Path,a.Version,a.VersionNo,SizeMB 
             {
 
                 string sql = @"select * from " + Systeminfo.instance + @"..EAP_Account where 1=1 " + InfoHelper.multi_condition("cAcc_Num", DsName);
-                DataSet MAdata = new DataSet();
-                MAdata = SQLHelper.SqlHelper.ExecuteDataset(connsql, CommandType.Text, sql);
+                DataSet accounts = SQLHelper.SqlHelper.ExecuteDataset(connsql, CommandType.Text, sql);
                 List<dbs_dbcclist> details = new List<dbs_dbcclist>();
-                JArray EAP_Account = JArray.Parse(JsonConvert.SerializeObject(MAdata.Tables[0]));
+                JArray EAP_Account = JArray.Parse(JsonConvert.SerializeObject(accounts.Tables[0]));
                 for (var q = 0; q < EAP_Account.Count; q++)
                 {
-                    dbs_dbcclist details1 = new dbs_dbcclist();
-                    details1.DsName = EAP_Account[q]["DsName"].ToString();
-                    details1.Name = EAP_Account[q]["cAcc_Name"].ToString();
-                    details.Add(details1);
+                    dbs_dbcclist detail = new dbs_dbcclist();
+                    detail.DsName = EAP_Account[q]["DsName"].ToString();
+                    detail.Name = EAP_Account[q]["cAcc_Name"].ToString();
+                    details.Add(detail);
                 }
                 return JsonConvert.SerializeObject(InfoHelper.Check_DBS_DBCC(details, connsql));
 
@@ -443,7 +437,7 @@ select a.cAcc_Name,a.cAcc_Num,a.DsName,a.cAcc_Path,a.Version,a.VersionNo,SizeMB 
             }
             catch (Exception ex)
             {
-                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message.ToString(), EventLogEntryType.Warning);
+                new EventLog { Source = "服宝智能机器人" }.WriteEntry(ex.Message, EventLogEntryType.Warning);
 
                 return "";
             }
