@@ -111,7 +111,6 @@ namespace ObdeDor.SystemMedical
                 if (services[i].ServiceName.ToUpper().Equals(ServiceName.ToUpper()))
                 {
                     nofind = true;
-                    ServiceController ser = services[i];
                     if (services[i].Status == ServiceControllerStatus.Running)
                     {
                         state = true;
@@ -151,7 +150,6 @@ namespace ObdeDor.SystemMedical
                 if (services[i].ServiceName.ToUpper().Contains(ServiceName.ToUpper()))
                 {
                     nofind = true;
-                    ServiceController ser = services[i];
                     if (services[i].Status == ServiceControllerStatus.Running)
                     {
                         state.Add(true);
@@ -205,8 +203,8 @@ namespace ObdeDor.SystemMedical
             // calls skip the database.
             if (string.IsNullOrEmpty(rallatixMain.code))
             {
-                SQLite ssj = new SQLite("rallatix_config.db");
-                return rallatixMain.code = ssj.ExecuteReader("SELECT value FROM RallaTixConfig where item='usercode'", 0, 0);
+                SQLite sqlite = new SQLite("rallatix_config.db");
+                return rallatixMain.code = sqlite.ExecuteReader("SELECT value FROM RallaTixConfig where item='usercode'", 0, 0);
             }
             else
             {
@@ -222,8 +220,8 @@ namespace ObdeDor.SystemMedical
             // Any failure reading the config database yields an empty string, not an exception.
             try
             {
-                SQLite ssj = new SQLite("rallatix_config.db");
-                return ssj.ExecuteReader("SELECT value FROM RallaTixConfig where item='Dogcode'", 0, 0);
+                SQLite sqlite = new SQLite("rallatix_config.db");
+                return sqlite.ExecuteReader("SELECT value FROM RallaTixConfig where item='Dogcode'", 0, 0);
             }
             catch (Exception ex)
             {
@@ -253,7 +251,7 @@ namespace ObdeDor.SystemMedical
         {
             // schedule name 0 is the OS check.
             schedule schedule = new schedule();
-            schedule.name = 0;
+            schedule.name = (int)CheckName.OSver;
             GetOSFriendlyName();
             GetOSBuildVersion();
             GetOSVersion();
@@ -329,7 +327,7 @@ namespace ObdeDor.SystemMedical
         public void Get_Memory()
         {
             schedule schedule = new schedule();
-            schedule.name = 1;
+            schedule.name = (int)CheckName.Memory;
             Get_TotalPhysicalMemory();
             // At most 2 GiB (2,147,483,648 bytes) of RAM gets level 1. Anything above gets level
             // 4.
@@ -352,17 +350,17 @@ namespace ObdeDor.SystemMedical
         {
             try
             {
-                string Memory = "";               
-                ManagementClass cimobject1 = new ManagementClass("Win32_ComputerSystem");
-                ManagementObjectCollection moc1 = cimobject1.GetInstances();
+                string memory = "";
+                ManagementClass computerSystem = new ManagementClass("Win32_ComputerSystem");
+                ManagementObjectCollection instances = computerSystem.GetInstances();
                 // If several rows come back, the last one's value is kept.
-                foreach (ManagementObject mo in moc1)
+                foreach (ManagementObject mo in instances)
                 {
-                    Memory = mo["TotalPhysicalMemory"].ToString();
+                    memory = mo["TotalPhysicalMemory"].ToString();
                 }
                 // Any WMI or parse failure is swallowed. The memory fields then keep their
                 // previous values, which by default are 0 and "0GB".
-                systeminfo.TotalPhysicalMemory = Memory.ToInt64();
+                systeminfo.TotalPhysicalMemory = memory.ToInt64();
                 systeminfo.TotalPhysicalMemoryB = GetFileSize(systeminfo.TotalPhysicalMemory);
             }
             catch
@@ -376,7 +374,7 @@ namespace ObdeDor.SystemMedical
         public void Get_WindowsFreeSpace()
         {
             schedule schedule = new schedule();
-            schedule.name = 3;
+            schedule.name = (int)CheckName.WindowsFreeSpace;
             GetWindowsFreeSpace();
             // Free space on the system drive is graded as: under 10 GiB is level 1, 10 to under 20
             // GiB is level 3, and 20 GiB or more is level 4.
@@ -417,7 +415,7 @@ namespace ObdeDor.SystemMedical
         /// <returns></returns>
         public long GetHardDiskFreeSpace(string str_HardDiskName)
         {
-            long freeSpace = new long();
+            long freeSpace = 0;
             foreach (DriveInfo drive in DriveInfo.GetDrives())
             {
                 // The comparison is exact and case-sensitive. A path that is not a drive root
@@ -437,9 +435,9 @@ namespace ObdeDor.SystemMedical
         public void GetSQLInfo()
         {
             schedule schedule = new schedule();
-            schedule.name = 2;
+            schedule.name = (int)CheckName.SQLver;
             schedule SQLPassWord= new schedule();
-            SQLPassWord.name = 4;
+            SQLPassWord.name = (int)CheckName.SQLPWD;
             // The SQL check only runs when a service whose name contains "MSSQLSERVER" is running.
             // Otherwise both the edition report and the password report are sent with level -1 and
             // "无".
@@ -596,10 +594,10 @@ namespace ObdeDor.SystemMedical
         public void TplusAutoBackup(string con, string uftsystem, string ProductName)
         {
             schedule s1 = new schedule();
-            s1.name = 5;
+            s1.name = (int)CheckName.AutoBackup;
 
             schedule s2 = new schedule();
-            s2.name = 6;
+            s2.name = (int)CheckName.AutoBackupFreeSpace;
 
             //获取账套的自动备份路径
             try
@@ -700,10 +698,10 @@ FROM          " + uftsystem + @"..EAP_BackupPlan INNER JOIN
         public void T3AutoBackup(string con, string ProductName)
         {
             schedule s1 = new schedule();
-            s1.name = 5;
+            s1.name = (int)CheckName.AutoBackup;
 
             schedule s2 = new schedule();
-            s2.name = 6;
+            s2.name = (int)CheckName.AutoBackupFreeSpace;
 
             //获取账套的自动备份路径
             try
@@ -818,22 +816,22 @@ WHERE     (UFSystem.dbo.UA_BackupPlan.cPlanType = 1  and nstate=0))b on a.sub_cA
             public void Get_DBCC_CHECKDB()
         {
             schedule schedule = new schedule();
-            schedule.name =7;
+            schedule.name = (int)CheckName.DBCC_CHECKDB;
             try
             {
                 string con = "";
-                List<Boolean> nl = new List<bool>();
+                List<Boolean> passed = new List<bool>();
                 foreach (var i in Info)
                 {
                     if (con != i.ProductSQLConnect)
                     {
                         con = i.ProductSQLConnect;
-                        nl.Add(DBCC_CHECKDB(i.ProductSQLConnect));
+                        passed.Add(DBCC_CHECKDB(i.ProductSQLConnect));
                     }
                 }
                 // A single damaged result on any connection reports level 1. An empty Info list
                 // reports level 4, "数据正常".
-                if (nl.Contains(false))
+                if (passed.Contains(false))
                 {
                     schedule.level = 1;
                     schedule.infor = "数据库存在损坏";
@@ -864,7 +862,7 @@ WHERE     (UFSystem.dbo.UA_BackupPlan.cPlanType = 1  and nstate=0))b on a.sub_cA
         /// <returns></returns>
         private bool DBCC_CHECKDB(string con)
         {
-            List<Boolean> I = new List<bool>();
+            List<Boolean> results = new List<bool>();
             // Runs DBCC CHECKDB on every database in the instance, including system databases.
             // Names are escaped by doubling single quotes.
             string sql = "select name from master..sysdatabases Group BY Name";
@@ -877,7 +875,7 @@ WHERE     (UFSystem.dbo.UA_BackupPlan.cPlanType = 1  and nstate=0))b on a.sub_cA
                     try
                     {
                         SQLHelper.SqlHelper.ExecuteNonQuery(con, CommandType.Text, str_sql);
-                        I.Add(true);
+                        results.Add(true);
                     }
                     catch (Exception ex)
                     {
@@ -899,22 +897,22 @@ WHERE     (UFSystem.dbo.UA_BackupPlan.cPlanType = 1  and nstate=0))b on a.sub_cA
                             }
                             if (s.Count > 2)
                             {
-                                I.Add(false);
+                                results.Add(false);
                             }
                             else
                             {
-                                I.Add(true);
+                                results.Add(true);
                             }
                         }
                         else
                         {
-                            I.Add(false);
+                            results.Add(false);
                         }
                     }
                 }
             }
             // A connection with no databases, or an empty result, counts as passing.
-            if (I.Contains(false))
+            if (results.Contains(false))
             {
                 return false;
             }
@@ -928,7 +926,7 @@ WHERE     (UFSystem.dbo.UA_BackupPlan.cPlanType = 1  and nstate=0))b on a.sub_cA
             schedule schedule = new schedule();
             // name 999 with breakoff 0 marks the end of the run. Every other schedule keeps the
             // default breakoff of 1.
-            schedule.name = 999;
+            schedule.name = (int)CheckName.Finish;
             schedule.level = 1;
             schedule.infor = "完成";
             schedule.breakoff = 0;
