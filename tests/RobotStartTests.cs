@@ -281,7 +281,7 @@ public class RobotStartTests
 
     static bool RefreshCorpus()
     {
-        new Rallatix_ai().UPDataeCorpus();
+        new Rallatix_ai().UpdateCorpus();
         return true;
     }
 

@@ -7,7 +7,7 @@ namespace ObdeDor
     /// </summary>
     public class LanmeriaSQLConnect
     {
-        public bool IsRegeditExit(string name, string path)
+        public bool IsRegeditExist(string name, string path)
         {
             using (RegistryKey key = DBS.RegistryHelper.Open("SOFTWARE", @"\" + path))
             {
@@ -19,7 +19,7 @@ namespace ObdeDor
         /// Points SqlCompose at the server T3 logs in to (the first of the Login\GL servers), else
         /// at this machine.
         /// </summary>
-        public static void Rreg()
+        public static void ReadServerFromRegistry()
         {
             string server = new LanmeriaSQLConnect().GetRegistData("Server", @"UFSOFT\UF2000\2.0\Login\GL").Split(',')[0];
             SqlCompose.ConnectionString = "server=" + (server == "" ? "." : server) + ";database=UFSystem;integrated security=SSPI;Connection Timeout=5";

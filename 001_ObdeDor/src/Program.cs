@@ -55,7 +55,7 @@ namespace ObdeDor
                     if (args.Length == 2)
                     {
                         // Json_msg must run before GetVer. When the accounting registry keys are
-                        // missing, GetProduc falls back to the product set here.
+                        // missing, GetProduct falls back to the product set here.
                         Json_msg(args[1]);
                     }
                     GetVer();
@@ -90,7 +90,7 @@ namespace ObdeDor
 
                 INIFileHelper ini = new INIFileHelper(AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "\\RallatixSystem.ini");
                 rallatixMain.version = ini.IniReadValue("版本", "版本");
-                GetProduc();
+                GetProduct();
 
             }
             catch (Exception ex)
@@ -105,7 +105,7 @@ namespace ObdeDor
             Thread thr = new Thread(new ThreadStart(CheckUpdate));   //创建线程
             thr.IsBackground = true;
             thr.Start();
-            Thread rallatix_ai = new Thread(new ThreadStart(new Rallatix_ai().UPDataeCorpus));   //创建线程
+            Thread rallatix_ai = new Thread(new ThreadStart(new Rallatix_ai().UpdateCorpus));   //创建线程
             rallatix_ai.IsBackground = true;
             rallatix_ai.Start();
             
@@ -116,14 +116,14 @@ namespace ObdeDor
         /// <summary>
         /// 获取产品和版本信息
         /// </summary>
-        private static void GetProduc()
+        private static void GetProduct()
         {
             try
             {
                 LanmeriaSQLConnect check=new LanmeriaSQLConnect();
                 // T3 is tested first, so a machine with both registry keys is treated as T3. A
                 // product already set from the command line selects its branch without the key.
-                if (check.IsRegeditExit("PortalCaption", @"UFSOFT\UF2000\2.0\PluginManage") || rallatixMain.product == "T3")
+                if (check.IsRegeditExist("PortalCaption", @"UFSOFT\UF2000\2.0\PluginManage") || rallatixMain.product == "T3")
                 {//T3.5
                     rallatixMain.product = "T3";
                     rallatixMain.product_Complete_version = check.GetRegistData("PortalCaption", @"UFSOFT\UF2000\2.0\PluginManage");
@@ -133,7 +133,7 @@ namespace ObdeDor
                     rallatixMain.product_version = T3.Match(rallatixMain.product_Complete_version).Value;
                     rallatixMain.product_ver = Shortver(rallatixMain.product_Complete_version);
                 }
-                else if (check.IsRegeditExit("Version Text Content", @"UFSOFT\WF\V8.520\Appearance")|| rallatixMain.product == "T6")
+                else if (check.IsRegeditExist("Version Text Content", @"UFSOFT\WF\V8.520\Appearance")|| rallatixMain.product == "T6")
                 {//T6
                     rallatixMain.product = "T6";
                     rallatixMain.product_version = check.GetRegistData("Version Text Content", @"UFSOFT\WF\V8.520\Appearance");
@@ -494,10 +494,10 @@ namespace ObdeDor
             // DelReg also swallows its own errors.
             try
             {
-                RallatixForm.DelectDir(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "\\服宝.lnk");
-                RallatixForm.DelectDir(AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "\\服宝.exe");
-                RallatixForm.DelectDir(AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "\\卸载服宝.exe");
-                RallatixForm.DelectDir(Environment.GetFolderPath(Environment.SpecialFolder.Programs) + "\\服宝");
+                RallatixForm.DeleteDir(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "\\服宝.lnk");
+                RallatixForm.DeleteDir(AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "\\服宝.exe");
+                RallatixForm.DeleteDir(AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "\\卸载服宝.exe");
+                RallatixForm.DeleteDir(Environment.GetFolderPath(Environment.SpecialFolder.Programs) + "\\服宝");
                 DelReg(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\服宝安装程序");
             }
             catch(Exception)
@@ -546,24 +546,24 @@ namespace ObdeDor
                 // Each run gets a new GUID folder under the temp path, so files from an earlier
                 // update cannot collide.
                 string id = Guid.NewGuid().ToString();
-                string WinRarPath = Path.GetTempPath() + id + "\\";
-                if (!(Directory.Exists(WinRarPath)))
+                string updaterPath = Path.GetTempPath() + id + "\\";
+                if (!(Directory.Exists(updaterPath)))
                 {
-                    Directory.CreateDirectory(WinRarPath);
+                    Directory.CreateDirectory(updaterPath);
                 }
                 try
                 {
-                    FileStream fstream = new FileStream(WinRarPath + "Auto_Update.exe", FileMode.OpenOrCreate);
+                    FileStream fstream = new FileStream(updaterPath + "Auto_Update.exe", FileMode.OpenOrCreate);
                     fstream.Write(autoupdate.Auto_Update, 0, autoupdate.Auto_Update.Length);
                     fstream.Close();
 
                     // The updater and its SharpZipLib dependency are written into the same folder.
-                    FileStream fs = new FileStream(WinRarPath + "ICSharpCode.SharpZipLib.dll", FileMode.OpenOrCreate);
+                    FileStream fs = new FileStream(updaterPath + "ICSharpCode.SharpZipLib.dll", FileMode.OpenOrCreate);
                     fs.Write(autoupdate.ICSharpCode_SharpZipLib, 0, autoupdate.ICSharpCode_SharpZipLib.Length);
                     fs.Close();
 
                     ProcessStartInfo info = new ProcessStartInfo();
-                    info.FileName = WinRarPath + "Auto_Update.exe";
+                    info.FileName = updaterPath + "Auto_Update.exe";
                     info.Arguments = "-url " + url + " -ver " + rallatixMain.ver+" -file " + file + " -name " + name ;
                     info.WindowStyle = ProcessWindowStyle.Normal;
                     // The updater is started without waiting, and this thread ends right after

@@ -15,7 +15,7 @@ namespace ObdeDor
         /// Fetches the site's corpus zip into the program folder when the site names a newer
         /// version than the one recorded in rallatix_config.db, then records that version.
         /// </summary>
-        public void UPDataeCorpus()
+        public void UpdateCorpus()
         {
             try
             {

@@ -3,7 +3,7 @@ using System.Data;
 namespace ObdeDor
 {
     /// <summary>
-    /// 账套数据库查询: runs SQL on the accounting product's database server (LanmeriaSQLConnect.Rreg).
+    /// 账套数据库查询: runs SQL on the accounting product's database server (LanmeriaSQLConnect.ReadServerFromRegistry).
     /// </summary>
     public class SqlCompose
     {

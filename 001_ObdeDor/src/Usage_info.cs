@@ -267,7 +267,7 @@ namespace ObdeDor
             this.GetMACAddress();//mac地址
             try
             {
-                if (rallatixMain.product_ver.ToLower().Contains("t3".ToLower()))
+                if (rallatixMain.product_ver.ToLower().Contains("t3"))
                 {
                     this.Send_out();//发送接口
                 }
@@ -417,7 +417,7 @@ namespace ObdeDor
                     rallatixMain.last_id = GetLastID();
                 }
                
-                var AccountingInfo = GetcAccInfo();
+                var accountingInfo = GetcAccInfo();
                 HttpClient client = new HttpClient();
 
                 Dictionary<string, object> json = new Dictionary<string, object>
@@ -429,9 +429,9 @@ namespace ObdeDor
                     { "modal_id",Modal_id},                           //4
                     { "menu_code",Menu_code},                         //5
                     { "dog_code",Get_key_code()},                     //6
-                    { "industry",AccountingInfo.cEntType},            //7
-                    { "taxes_type",AccountingInfo.cTradeKind},        //8
-                    { "account_name",AccountingInfo.cAcc_Name},       //9
+                    { "industry",accountingInfo.cEntType},            //7
+                    { "taxes_type",accountingInfo.cTradeKind},        //8
+                    { "account_name",accountingInfo.cAcc_Name},       //9
                     { "rallatix_version",rallatixMain.ver},                 //10
                     { "soft_version",rallatixMain.product_version},      //11
                     { "modal_url",Modal_url},                         //12
@@ -446,7 +446,7 @@ namespace ObdeDor
             {
                 EventLog log = new EventLog();
                 log.Source = "服宝智能机器人";
-                log.WriteEntry(ex.Message.ToString(), EventLogEntryType.Error);
+                log.WriteEntry(ex.Message, EventLogEntryType.Error);
             }
         }
 
@@ -459,7 +459,7 @@ namespace ObdeDor
                     rallatixMain.last_id = GetLastID();
                 }
 
-                var AccountingInfo = GetcAccInfo();
+                var accountingInfo = GetcAccInfo();
                 HttpClient client = new HttpClient();
 
                 Dictionary<string, object> json = new Dictionary<string, object>
@@ -469,9 +469,9 @@ namespace ObdeDor
                     { "action",TtoTcInfo.action},               
                     { "from_id",TtoTcInfo.from_id},             
                     { "softdog",Get_key_code()},                
-                    { "industry",AccountingInfo.cEntType},      
-                    { "accountsys",AccountingInfo.cTradeKind},  
-                    { "tenantname",AccountingInfo.cAcc_Name },  
+                    { "industry",accountingInfo.cEntType},      
+                    { "accountsys",accountingInfo.cTradeKind},  
+                    { "tenantname",accountingInfo.cAcc_Name },  
                     { "fbver",rallatixMain.ver},                   
                     { "rjver",rallatixMain.product_version},       
                     { "url",TtoTcInfo.url},                     
@@ -493,7 +493,7 @@ namespace ObdeDor
             {
                 EventLog log = new EventLog();
                 log.Source = "服宝智能机器人";
-                log.WriteEntry(ex.Message.ToString(), EventLogEntryType.Error);
+                log.WriteEntry(ex.Message, EventLogEntryType.Error);
             }
         }
 
@@ -506,7 +506,7 @@ namespace ObdeDor
                     rallatixMain.last_id = GetLastID();
                 }
 
-                var AccountingInfo = GetcAccInfo();
+                var accountingInfo = GetcAccInfo();
                 HttpClient client = new HttpClient();
 
                 Dictionary<string, object> json = new Dictionary<string, object>
@@ -530,7 +530,7 @@ namespace ObdeDor
             {
                 EventLog log = new EventLog();
                 log.Source = "服宝智能机器人";
-                log.WriteEntry(ex.Message.ToString(), EventLogEntryType.Error);
+                log.WriteEntry(ex.Message, EventLogEntryType.Error);
             }
         }
 
@@ -553,16 +553,14 @@ namespace ObdeDor
             try
             {
                 //连接TC数据库
-                LanmeriaSQLConnect.Rreg();
+                LanmeriaSQLConnect.ReadServerFromRegistry();
                 #region 获取账套信息
                 SqlCompose sql = new SqlCompose();
                 string sqlstr = "select cAcc_Name,cEntType,cTradeKind from ufsystem..UA_Account where cacc_id='" + (rallatixMain.cAcc_Id ?? "").Replace("'", "''") + "' ";
-                System.Data.DataSet ds = new System.Data.DataSet();
-                ds = sql.ExecuteSqlQuery(sqlstr);
+                System.Data.DataSet ds = sql.ExecuteSqlQuery(sqlstr);
                 if (ds.Tables.Count > 0)
                 {
-                    System.Data.DataTable dt = new System.Data.DataTable();
-                    dt = ds.Tables[0];
+                    System.Data.DataTable dt = ds.Tables[0];
                     item.cAcc_Name = dt.Columns.Contains("cAcc_Name") ? dt.Rows[0]["cAcc_Name"].ToString() : "";
                     item.cEntType = dt.Columns.Contains("cEntType") ? dt.Rows[0]["cEntType"].ToString() : "";
                     item.cTradeKind = dt.Columns.Contains("cTradeKind") ? dt.Rows[0]["cTradeKind"].ToString() : "";
@@ -709,18 +707,14 @@ namespace ObdeDor
         /// </summary>
         public void GetMACAddress()
         {
-            string text = "000000000000";
-            System.Net.NetworkInformation.NetworkInterface[] allNetworkInterfaces = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces();
-            int num = 0;
-            System.Net.NetworkInformation.NetworkInterface[] array = allNetworkInterfaces;
-            for (int i = 0; i < array.Length; i++)
+            string macAddress = "000000000000";
+            NetworkInterface[] allNetworkInterfaces = NetworkInterface.GetAllNetworkInterfaces();
+            for (int i = 0; i < allNetworkInterfaces.Length; i++)
             {
-                System.Net.NetworkInformation.NetworkInterface networkInterface = array[i];
-                num++;
-                text = networkInterface.GetPhysicalAddress().ToString();
+                macAddress = allNetworkInterfaces[i].GetPhysicalAddress().ToString();
                 break;
             }
-            this.MACID = text;
+            this.MACID = macAddress;
         }
 
         /// <summary>
@@ -730,15 +724,14 @@ namespace ObdeDor
         {
             try
             {
-                string a = "";
+                string processorId = "";
                 ManagementClass managementClass = new ManagementClass("Win32_Processor");
-                System.Management.ManagementObjectCollection instances = managementClass.GetInstances();
-                foreach (ManagementBaseObject managementBaseObject in instances)
+                ManagementObjectCollection instances = managementClass.GetInstances();
+                foreach (ManagementObject managementObject in instances)
                 {
-                    ManagementObject managementObject = (ManagementObject)managementBaseObject;
-                    a = managementObject.Properties["ProcessorId"].Value.ToString();
+                    processorId = managementObject.Properties["ProcessorId"].Value.ToString();
                 }
-                CPUID = a + GetGUID();
+                CPUID = processorId + GetGUID();
             }
             catch
             {

@@ -24,7 +24,7 @@ namespace ObdeDor.DB
         {
             LanmeriaSQLConnect reg = new LanmeriaSQLConnect();
             const string local = "server=.;database=master;integrated security=SSPI;Connection Timeout=5";
-            if (reg.IsRegeditExit("PortalCaption", @"UFSOFT\UF2000\2.0\PluginManage"))
+            if (reg.IsRegeditExist("PortalCaption", @"UFSOFT\UF2000\2.0\PluginManage"))
             {
                 Info.Add(new ProductInfo
                 {
@@ -34,7 +34,7 @@ namespace ObdeDor.DB
                     ProductPath = reg.GetRegistData("UFOCONFIGFILE", @"UFSOFT\UF2000\2.0\Install\CurrentInst")
                 });
             }
-            if (reg.IsRegeditExit("Version Text Content", @"UFSOFT\WF\V8.520\Appearance"))
+            if (reg.IsRegeditExist("Version Text Content", @"UFSOFT\WF\V8.520\Appearance"))
             {
                 Info.Add(new ProductInfo
                 {
@@ -44,7 +44,7 @@ namespace ObdeDor.DB
                     ProductPath = reg.GetRegistData("", @"UFSOFT\WF\V8.520\Install\CurrentInstPath")
                 });
             }
-            if (reg.IsRegeditExit("TPlus_LastInstallPath", "Lanmeria"))
+            if (reg.IsRegeditExist("TPlus_LastInstallPath", "Lanmeria"))
             {
                 Info.Add(new ProductInfo
                 {
