@@ -41,7 +41,7 @@ namespace ObdeDor
                 Form fm = Application.OpenForms["MiniPopup"];
                 if (fm != null)
                 {
-                    (fm as MiniPopup).Dispose();
+                    fm.Dispose();
                 }
                 InitializeComponent();
                 // Width grows in steps of 10 characters by integer division. At 25 characters:
@@ -84,7 +84,7 @@ namespace ObdeDor
                 Form fm2 = Application.OpenForms["MiniRallaTix"];
                 if (fm2 != null)
                 {
-                    MiniRallaTix miniRallaTix = (fm2 as MiniRallaTix);
+                    MiniRallaTix miniRallaTix = fm2 as MiniRallaTix;
                     this.Location = GetDetailFormMoveLocation(miniRallaTix);
                 }
                 else
@@ -140,24 +140,24 @@ namespace ObdeDor
         /// near the left edge and flips up or down near the top or bottom. The right-edge test is
         /// an exact match with the snap position set in MiniRallaTix_MouseLeave.
         /// </summary>
-        private System.Drawing.Point GetDetailFormMoveLocation(MiniRallaTix MiniRallaTix)
+        private System.Drawing.Point GetDetailFormMoveLocation(MiniRallaTix mascot)
         {
-            int x = MiniRallaTix.Location.X - this.Width + 18, y = MiniRallaTix.Location.Y + this.Height / 3;
-            if (MiniRallaTix.Location.X <= this.Width + 20)
+            int x = mascot.Location.X - this.Width + 18, y = mascot.Location.Y + this.Height / 3;
+            if (mascot.Location.X <= this.Width + 20)
             {
-                x = MiniRallaTix.Location.X + MiniRallaTix.Width / 3 + 20;
+                x = mascot.Location.X + mascot.Width / 3 + 20;
             }
-            if (MiniRallaTix.Location.X == Screen.PrimaryScreen.WorkingArea.Width - MiniRallaTix.Width)
+            if (mascot.Location.X == Screen.PrimaryScreen.WorkingArea.Width - mascot.Width)
             {
-                x = MiniRallaTix.Location.X + 82 - this.Width;
+                x = mascot.Location.X + 82 - this.Width;
             }
-            if (MiniRallaTix.Location.Y <= this.Height + 20)
+            if (mascot.Location.Y <= this.Height + 20)
             {
-                y = MiniRallaTix.Location.Y + MiniRallaTix.Height / 3;
+                y = mascot.Location.Y + mascot.Height / 3;
             }
-            if (Screen.PrimaryScreen.WorkingArea.Height - MiniRallaTix.Location.Y <= this.Height + 20)
+            if (Screen.PrimaryScreen.WorkingArea.Height - mascot.Location.Y <= this.Height + 20)
             {
-                y = MiniRallaTix.Location.Y - MiniRallaTix.Height;
+                y = mascot.Location.Y - mascot.Height;
             }
             return new Point(x, y);
         }

@@ -80,8 +80,8 @@ namespace ObdeDor
             Form fm = Application.OpenForms["RallatixForm"];
             if (fm != null)
             {
-                (fm as RallatixForm).WindowState = FormWindowState.Normal;
-                (fm as RallatixForm).Activate();
+                fm.WindowState = FormWindowState.Normal;
+                fm.Activate();
             }
             // The report runs off the UI thread, and as a background thread it does not hold the
             // process open on exit.
@@ -121,24 +121,24 @@ namespace ObdeDor
         /// </summary>
         private void 显示弹窗ToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            SQLite sQLite = new SQLite("rallatix_config.db");
+            SQLite sqlite = new SQLite("rallatix_config.db");
             string sqlinsert = "INSERT INTO RallaTixConfig ( item, value ) SELECT " +
                "'免打扰', '0' WHERE NOT EXISTS (SELECT   * FROM RallaTixConfig WHERE item= '免打扰')";
-            int ret = sQLite.ExecuteNonQuery(sqlinsert);
+            int ret = sqlite.ExecuteNonQuery(sqlinsert);
             if (ret == 0)
             {
                 string update = "UPDATE RallaTixConfig SET value='0'  WHERE item= '免打扰'";
-                ret = sQLite.ExecuteNonQuery(update);
+                ret = sqlite.ExecuteNonQuery(update);
             }
             //免打扰设置时间
             string sTimeStamp = rallatixMain.GetTimeStamp().ToString();
             sqlinsert = "INSERT INTO RallaTixConfig ( item, value ) SELECT " +
               "'免打扰设置时间', '" + sTimeStamp + "' WHERE NOT EXISTS (SELECT   * FROM RallaTixConfig WHERE item= '免打扰设置时间')";
-            ret = sQLite.ExecuteNonQuery(sqlinsert);
+            ret = sqlite.ExecuteNonQuery(sqlinsert);
             if (ret == 0)
             {
                 string update = "UPDATE RallaTixConfig SET value='" + sTimeStamp + "'  WHERE item= '免打扰设置时间'";
-                ret = sQLite.ExecuteNonQuery(update);
+                ret = sqlite.ExecuteNonQuery(update);
             }
         }
 
@@ -147,36 +147,36 @@ namespace ObdeDor
         /// </summary>
         private void 隐藏弹窗ToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            SQLite sQLite = new SQLite("rallatix_config.db");
+            SQLite sqlite = new SQLite("rallatix_config.db");
             string sqlinsert = "INSERT INTO RallaTixConfig ( item, value ) SELECT " +
                "'免打扰', '1' WHERE NOT EXISTS (SELECT   * FROM RallaTixConfig WHERE item= '免打扰')";
-            int ret = sQLite.ExecuteNonQuery(sqlinsert);
+            int ret = sqlite.ExecuteNonQuery(sqlinsert);
             if (ret == 0)
             {
                 string update = "UPDATE RallaTixConfig SET value='1'  WHERE item= '免打扰'";
-                ret = sQLite.ExecuteNonQuery(update);
+                ret = sqlite.ExecuteNonQuery(update);
             }
             //免打扰设置时间
             string sTimeStamp = rallatixMain.GetTimeStamp().ToString();
             sqlinsert = "INSERT INTO RallaTixConfig ( item, value ) SELECT " +
               "'免打扰设置时间', '" + sTimeStamp + "' WHERE NOT EXISTS (SELECT   * FROM RallaTixConfig WHERE item= '免打扰设置时间')";
-            ret = sQLite.ExecuteNonQuery(sqlinsert);
+            ret = sqlite.ExecuteNonQuery(sqlinsert);
             if (ret == 0)
             {
                 string update = "UPDATE RallaTixConfig SET value='" + sTimeStamp + "'  WHERE item= '免打扰设置时间'";
-                ret = sQLite.ExecuteNonQuery(update);
+                ret = sqlite.ExecuteNonQuery(update);
             }
         }
 
         private void dSkinContextMenuStrip1_Opening(object sender, CancelEventArgs e)
         {//RIGHT菜单-准备弹出
-            SQLite sQLite = new SQLite("rallatix_config.db");
-            string slectsql = "SELECT  value FROM RallaTixConfig WHERE item= '免打扰'";
+            SQLite sqlite = new SQLite("rallatix_config.db");
+            string selectSql = "SELECT  value FROM RallaTixConfig WHERE item= '免打扰'";
             // Read on every opening, so the checks follow the database. Any value but "1", a
             // missing row included, checks 显示弹窗.
-            string recoreCount = sQLite.ExecuteReader(slectsql, 0, 0);
+            string doNotDisturb = sqlite.ExecuteReader(selectSql, 0, 0);
 
-            if (recoreCount == "1")
+            if (doNotDisturb == "1")
             {
                 隐藏弹窗ToolStripMenuItem.Checked = true;
                 显示弹窗ToolStripMenuItem.Checked = false;

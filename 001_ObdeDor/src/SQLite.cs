@@ -9,9 +9,9 @@ namespace ObdeDor
         private SQLiteConnection m_dbConnection;
         string file = AppDomain.CurrentDomain.BaseDirectory;
 
-        public SQLite(string datanam)
+        public SQLite(string databaseName)
         {
-            m_dbConnection = new SQLiteConnection("Data Source=" + file + "\\" + datanam + ";Version=3;");
+            m_dbConnection = new SQLiteConnection("Data Source=" + file + "\\" + databaseName + ";Version=3;");
             
             m_dbConnection.Open();
         }
