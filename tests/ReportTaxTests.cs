@@ -11,7 +11,7 @@ public class ReportTaxTests
         string serverLog = Environment.GetEnvironmentVariable("STUB_DIR") + "/server.log";
         long logged = new System.IO.FileInfo(serverLog).Length;
         Assert.True(MCPMethod.Upload("91110000TAX0001", "demo", "demo123", "202611", "{\"vatForm4Row1Col2\":5}"));
-        var status = MCPMethod.QueryMultistattus("demo", "demo123", "202611");
+        var status = MCPMethod.QueryMultiStatus("demo", "demo123", "202611");
         Assert.Equal("已申报", status["202611"]);
         var filing = Stub.State()["filings"].Last();
         Assert.Equal("91110000TAX0001", (string)filing["taxNo"]);
@@ -29,7 +29,7 @@ public class ReportTaxTests
         int before = Stub.State()["filings"]?.Count() ?? 0;
         Assert.False(MCPMethod.Upload("91110000TAX0001", "demo", "wrong", "202610", "{}"));
         Assert.Equal(before, Stub.State()["filings"]?.Count() ?? 0);
-        Assert.Null(MCPMethod.QueryMultistattus("demo", "wrong"));
+        Assert.Null(MCPMethod.QueryMultiStatus("demo", "wrong"));
         Assert.False(MCPMethod.Upload("91110000TAX0001", "demo", "demo123", "2026-10", "{}"));
     }
 
@@ -38,10 +38,10 @@ public class ReportTaxTests
     {
         Assert.True(MCPMethod.Upload("91110000TAX0002", "solo", "solo123", "202501", "{}"));
         Assert.True(MCPMethod.Upload("91110000TAX0002", "solo", "solo123", "202502", "{}"));
-        var all = MCPMethod.QueryMultistattus("solo", "solo123");
+        var all = MCPMethod.QueryMultiStatus("solo", "solo123");
         Assert.Contains("202501", all.Keys);
         Assert.Contains("202502", all.Keys);
-        Assert.Equal(new[] { "202502" }, MCPMethod.QueryMultistattus("solo", "solo123", "202502").Keys.ToArray());
+        Assert.Equal(new[] { "202502" }, MCPMethod.QueryMultiStatus("solo", "solo123", "202502").Keys.ToArray());
         Assert.DoesNotContain("202611", all.Keys);
     }
 }

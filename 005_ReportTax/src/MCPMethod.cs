@@ -75,7 +75,7 @@ namespace ReportTax
         /// </summary>
         /// <param name="period">可以传空</param>
         /// <returns></returns>
-        public static Dictionary<string, string> QueryMultistattus(string userName, string passwd, string period = "")
+        public static Dictionary<string, string> QueryMultiStatus(string userName, string passwd, string period = "")
         {
             string access_token = GetToken(userName, passwd);
             string url = string.Format(urlGetStatus, access_token);

@@ -15,7 +15,7 @@ namespace ReportTax
         {
             _userId = userId;
             string sql = "select cUser_Name,cloudmobile,cloudpasswd from UA_User where cUser_Id = @userid";
-            System.Data.SqlClient.SqlParameter p = new System.Data.SqlClient.SqlParameter("@userid", userId);
+            SqlParameter p = new SqlParameter("@userid", userId);
             var dt = SqlTool.ExecuteDataTable(SqlTool.SysConnstr, sql, p);
             DataRow dr = dt.Rows[0];
             _userName = dr["cUser_Name"].ToString();

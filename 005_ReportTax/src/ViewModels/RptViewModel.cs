@@ -25,7 +25,7 @@ namespace ReportTax.ViewModels
         private void LoadData()
         {
             ReportList.Clear();
-            Dictionary<string, string> status = MCPMethod.QueryMultistattus(Common.User.CloudMobile, Common.User.CloudPwd, Period);
+            Dictionary<string, string> status = MCPMethod.QueryMultiStatus(Common.User.CloudMobile, Common.User.CloudPwd, Period);
             if (status == null)
             {
                 return;
