@@ -8,13 +8,12 @@ using Microsoft.Win32;
 namespace ReportTax
 {
     /// <summary>
-    /// sql㱾ͨ÷
-    /// ݣҪõĺ
+    /// SQL Server 数据库通用方法
     /// </summary>
     class SqlTool
     {
         /// <summary>
-        /// Tϵݿ
+        /// T3系统数据库连接字符串
         /// </summary>
         private static readonly string sysConnStr = "Data Source = {0};" +
                                                     "Initial Catalog = UFSystem;" +
@@ -22,10 +21,7 @@ namespace ReportTax
                                                     "Password = {1};";
 
         /// <summary>
-        /// ݿ
-        /// 1 ݿ
-        /// 2 { 
-        /// 3 };
+        /// 账套数据库连接字符串: 服务器, 账套号, 年度, 密码
         /// </summary>
         private static readonly string dataConnStr = "Data Source = {0};" +
                                                      "Initial Catalog = UFData_{1}_{2};" +
@@ -38,10 +34,10 @@ namespace ReportTax
         /// </summary>
         private static readonly string server;
 
-        #region  ֶ
+        #region 字段
 
         /// <summary>
-        /// ݿε
+        /// 数据库密码
         /// </summary>
         public static string PWD { get; set; }
         /// <summary>
@@ -54,7 +50,7 @@ namespace ReportTax
         #endregion
 
         /// <summary>
-        /// Uϵݿ
+        /// 系统数据库连接字符串
         /// </summary>
         public static string SysConnstr
         {
@@ -73,10 +69,10 @@ namespace ReportTax
                 return string.Format(dataConnStr, server, AccID, AccYear, PWD);
             }
         }
-        #region  ־̬
+        #region 静态构造
 
         /// <summary>
-        /// 캯
+        /// 静态构造函数
         /// </summary>
         static SqlTool()
         {
@@ -88,7 +84,7 @@ namespace ReportTax
                 string svr = Common.GetRegistryData(keyLm,
                                                     @"SOFTWARE\Wow6432Node\UFSOFT\UF2000\2.0\Login\GL",
                                                     "Server");
-                //ȡһ..
+                //取第一个服务器
                 server = svr.Split(',')[0];
             }
             else
@@ -107,20 +103,19 @@ namespace ReportTax
         }
         #endregion
 
-        #region    ִд䣬ɾĲ
+        #region 执行语句（增删改）
         /// <summary>
-        /// ִд
+        /// 执行语句
         /// </summary>
-        /// <param name="connStr">ݿ</param>
+        /// <param name="connStr">数据库连接字符串</param>
         /// <param name="sql">sql</param>
         /// <param name="parameters">SqlParameter</param>
-        /// <returns> -1</returns>
+        /// <returns>受影响的行数，或 -1</returns>
         public static int ExecuteNonQuery(string connStr, string sql, SqlParameter[] parameters)
         {
             using (SqlConnection conn = new SqlConnection(connStr))
             {
                 conn.Open();
-                //󲢺keyValueװɲSqlParameterû
                 using (SqlCommand cmd = conn.CreateCommand())
                 {
                     cmd.CommandText = sql;
@@ -130,7 +125,7 @@ namespace ReportTax
                     // The result is the number of rows affected, or -1 for statements that report
                     // no count.
                     int res = cmd.ExecuteNonQuery();
-                    //Ҫ 
+                    //清空参数
                     cmd.Parameters.Clear();
                     return res;
                 }
@@ -139,13 +134,13 @@ namespace ReportTax
 
         #endregion
 
-        #region ѯһ
+        #region 查询一个值
         /// <summary>
-        /// ѯһ
+        /// 查询一个值
         /// </summary>
-        /// <param name="connStr">ݿ</param>
+        /// <param name="connStr">数据库连接字符串</param>
         /// <param name="sql">sql</param>
-        /// <returns>ѯĵһеĵһֶε˽ṹԤ㼯ĵָ㼯ջָ߼ַ󽻼사</returns>
+        /// <returns>第一行第一列的值</returns>
         public static object ExecuteScalar(string connStr, string sql)
         {
             using (SqlConnection conn = new SqlConnection(connStr))
@@ -162,11 +157,11 @@ namespace ReportTax
         }
         #endregion
 
-        #region  ѯݼ
+        #region 查询数据表
         /// <summary>
-        /// ѯһݼ
+        /// 查询一个数据表
         /// </summary>
-        /// <param name="connStr">ݿ</param>
+        /// <param name="connStr">数据库连接字符串</param>
         /// <param name="sql">sql</param>
         /// <param name="parameters">SqlParameter</param>
         public static DataTable ExecuteDataTable(string connStr, string sql, params SqlParameter[] parameters)
@@ -183,7 +178,7 @@ namespace ReportTax
                     DataSet ds = new DataSet();
                     adapter.Fill(ds);
 
-                    //Ҫ 
+                    //清空参数
                     cmd.Parameters.Clear();
 
                     // Only the first result set is returned; if the query produces more than one,

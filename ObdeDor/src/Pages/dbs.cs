@@ -61,10 +61,10 @@ namespace ObdeDor.Pages
         {
             //检查是否创建目录
             DBSHelper dbsh = new DBSHelper();
-            string Return = dbsh.Create_Folder(data.ToString());
+            string newDataNum = dbsh.Create_Folder(data.ToString());
             this.Invoke(new Action(() => {
-                // The result is lowered so that C# "True" or "False" becomes a JS boolean literal.
-                this.InvokeJS($"ng_dbs.actions.setNewDataResult({Return.ToString().ToLower()})");
+                // The new account number goes in as a JS literal; it is empty when the folders could not be made.
+                this.InvokeJS($"ng_dbs.actions.setNewDataResult({newDataNum.ToLower()})");
             }));
 
         }
@@ -90,7 +90,7 @@ namespace ObdeDor.Pages
              // Result is inserted into the script as-is, so it has to be a valid JS expression.
              this.Invoke(new Action(() => {
                  // 账套信息远程数据正常
-                 this.InvokeJS($"window.device({Result.ToString()})");
+                 this.InvokeJS($"window.device({Result})");
             }));
         }
     }
