@@ -22,7 +22,7 @@ namespace ObdeDor.Pages
         {
             try
             {
-                ObdeDor.DBS.DBSHelper dbsh = new ObdeDor.DBS.DBSHelper();
+                DBSHelper dbsh = new DBSHelper();
                 
                 // The result is inserted into the JS call as-is. It is only passed on when it is
                 // non-empty, and it must already be a valid JS expression such as JSON.
