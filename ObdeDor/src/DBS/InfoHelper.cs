@@ -109,14 +109,7 @@ namespace ObdeDor.DBS
 
         public static string Base64Decode(Encoding encodeType, string result)
         {
-            try
-            {
-                return encodeType.GetString(Convert.FromBase64String(result));
-            }
-            catch (Exception)
-            {
-                return result;
-            }
+            return Lanmeria.TP.DataExport.Common.CommonHelper.Base64Decode(encodeType, result);
         }
 
         public static bool CheckDataSetNotEmpty(DataSet ds)
